@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework.Input;
 using TormeBex;
 using MathTools;
 using GameComponents;
-using socialnetworking;
 using Renderer;
 using Screens;
 using Screens.Menus;
@@ -48,8 +47,8 @@ public class Game1 : Microsoft.Xna.Framework.Game
         if (SaveManager.FullScreen)
         {
             Logger.Log("setting fullscreen buffers");
-            Game1.game.graphics.PreferredBackBufferWidth = System.Windows.Forms.Screen.PrimaryScreen.Bounds.Size.Width;
-            Game1.game.graphics.PreferredBackBufferHeight = System.Windows.Forms.Screen.PrimaryScreen.Bounds.Size.Height;
+            Game1.game.graphics.PreferredBackBufferWidth = GraphicsAdapter.DefaultAdapter.CurrentDisplayMode.Width;
+            Game1.game.graphics.PreferredBackBufferHeight = GraphicsAdapter.DefaultAdapter.CurrentDisplayMode.Height;
             Logger.Log("set fullscreen buffers");
         }
         else
@@ -273,6 +272,14 @@ public class Game1 : Microsoft.Xna.Framework.Game
     public static void ShowPurchaseScreen(int controlIndex)
     {
         isTrial = false;
+    }
+
+    /// <summary>
+    /// The Xbox LIVE sign-in prompt. No sign-in service runs here (stubs/XnaNet), so there is
+    /// nothing to show.
+    /// </summary>
+    public static void CheckSignIn()
+    {
     }
 
     public static bool IsTrial()

@@ -1,6 +1,10 @@
 using System;
 
-public static class RandomGen
+/// <summary>
+/// One random stream per type argument: RandomGen, RandomGenConst, RandomGenIncon and
+/// RandomGenOther each draw from their own.
+/// </summary>
+public class RandomGen<T>
 {
     /// <summary>
     /// Null until Init is called, so both getters fail before that.
@@ -47,6 +51,14 @@ public static class RandomGen
     }
 
     /// <summary>
+    /// A value in [0,1).
+    /// </summary>
+    public static float GetRand()
+    {
+        return (float)sm_rand.NextDouble();
+    }
+
+    /// <summary>
     /// GetRandInt
     /// 
     /// minVal inclusive
@@ -59,3 +71,5 @@ public static class RandomGen
         return sm_rand.Next(minVal, maxVal);
     }
 }
+
+public class RandomGen : RandomGen<RandomGen> { }

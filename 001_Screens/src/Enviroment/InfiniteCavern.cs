@@ -44,7 +44,7 @@ namespace Enviroment
             m_rects.Last().PhysObj.CollisionCategory = Category.Cat1;
             m_rects.Last().Sprite.Alpha = 0f;
 
-            m_rocks = new RockQuarry(-900, -400, 60, 300, new Vector2(-1300, -300));
+            m_rocks = new RockQuarry(-900, -400, 60, 300, new Vector2(-1300, -300), null, true);
             m_rocks2 = new RockQuarry(-1300, -1300, 200, 500, new Vector2(-1300, -800), null, false);
 
             m_lavaDrawer = new ImgRectDrawer();

@@ -3,7 +3,6 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Renderer;
 using FarseerPhysics.Dynamics;
-using Render2;
 
 namespace Enviroment
 {

@@ -23,10 +23,10 @@ namespace GameComponents
         {
             SpriteInstance nippleLeft = TextureContainer.GetSprite("images/humanClean", new Rectangle(959, 115, 14, 9));
             nippleLeft.Color = new Color(227, 122, 101);
-            body.AddSticker(new StickerSprite(new AnimatedRenderSprite(nippleLeft), new Vector2(-nippleDist, -nippleDistUp)));
+            body.AddSticker(new StickerSprite(new AnimatedRenderSprite(nippleLeft), new Vector2(-nippleDist, -nippleDistUp)), 0);
             SpriteInstance nippleRight = TextureContainer.GetSprite("images/humanClean", new Rectangle(959, 115, 14, 9));
             nippleRight.Color = new Color(227, 122, 101);
-            body.AddSticker(new StickerSprite(new AnimatedRenderSprite(nippleRight), new Vector2(nippleDist, -nippleDistUp)));
+            body.AddSticker(new StickerSprite(new AnimatedRenderSprite(nippleRight), new Vector2(nippleDist, -nippleDistUp)), 0);
         }
 
         /// <summary>

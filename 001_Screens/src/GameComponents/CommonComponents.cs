@@ -8,7 +8,6 @@ using TormeBex;
 using FarseerPhysics.Dynamics;
 using FarseerPhysics.Factories;
 using Screens;
-using InputHandler;
 using MusicPlayer;
 using FarseerPhysics.Dynamics.Joints;
 
@@ -319,7 +318,7 @@ namespace GameComponents
                 }
         }
 
-        public static void CleanTextDraw(string s, float scale, Vector2 pos, bool centered)
+        public static void CleanTextDraw(string s, float scale, Vector2 pos, bool centered = true)
         {
             CleanTextDraw(s, scale, pos, centered, 10000.0f, true);
         }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Renderer;
 using Microsoft.Xna.Framework;
-using System.Windows.Forms;
 
 namespace GameComponents
 {

@@ -11,7 +11,6 @@ using Microsoft.Xna.Framework.Input;
 using FarseerPhysics.Dynamics.Joints;
 using MathTools;
 using FarseerPhysics.Dynamics.Contacts;
-using Physics;
 using Microsoft.Xna.Framework.Audio;
 
 namespace GameComponents

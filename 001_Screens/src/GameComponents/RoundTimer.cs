@@ -23,7 +23,7 @@ namespace GameComponents
         /// </summary>
         int m_minTimeShown;
 
-        public RoundTimer(int time, Action sound, int posIndex)
+        public RoundTimer(int time, Action sound, int posIndex = 0)
         {
             m_posIndex = posIndex;
             TickSound = sound;

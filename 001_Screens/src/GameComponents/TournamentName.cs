@@ -15,7 +15,7 @@ namespace GameComponents
         string m_fullName; //for the trophies and menus but not the chat box, includes the nickname
         string m_name; //for the chat box, first and last name
 
-        public TournamentName(string firstName, string lastName, string nickname)
+        public TournamentName(string firstName, string lastName = "", string nickname = "")
         {
             FirstName = firstName;
             LastName = lastName;

@@ -13,7 +13,6 @@ using FarseerPhysics.Collision.Shapes;
 using FarseerPhysics.Dynamics.Joints;
 using FarseerPhysics.Common;
 using TormeBex;
-using Tools;
 using MusicPlayer;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Input;

@@ -17,8 +17,6 @@ using GameComponents;
 using Renderer;
 using MusicPlayer;
 using MathTools;
-using ScreenSpaceEffect;
-using ScreenSpaceEffectSorter;
 using Steamworks;
 
 namespace Screens

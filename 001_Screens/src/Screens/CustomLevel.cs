@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Renderer;
-using Text_Functions;
 using FarseerPhysics.Dynamics.Contacts;
 using System.Linq;
 using FarseerPhysics.Dynamics;

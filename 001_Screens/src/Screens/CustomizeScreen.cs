@@ -14,8 +14,6 @@ using MathTools;
 using PhysicsHandler;
 using Microsoft.Xna.Framework.Audio;
 using TormeBex;
-using GameTimer;
-using RandomExt;
 using ControlHandler;
 #endregion
 

@@ -8,7 +8,6 @@ using TormeBex;
 using MathTools;
 using GameComponents;
 using Renderer;
-using socialnetworking;
 using Screens.Menus;
 using PhysicsHandler;
 namespace Screens
@@ -111,7 +110,7 @@ namespace Screens
         /// tallies carry across rounds. A null controls list means a fresh start: the song is
         /// restarted and control settings begin empty.
         /// </summary>
-        public FencingGame(List<List<OutfitDefinition>> outfits, GameComponents.RoundOptions roundOptions,  List<int> scores, List<int> controls)
+        public FencingGame(List<List<OutfitDefinition>> outfits, GameComponents.RoundOptions roundOptions,  List<int> scores, List<int> controls = null)
             : base(false, false, false)
         {
             
@@ -371,7 +370,7 @@ namespace Screens
 
             m_timer.Update(gameTime);
 
-            m_env.Update(gameTime);
+            m_env.Update(gameTime, new Vector2());
             // Wind is added after the physics step and scaled by the frame fraction, so its
             // strength is per second. Sensor parts are skipped.
             PhysicsObjectManager.Update(gameTime, 1);

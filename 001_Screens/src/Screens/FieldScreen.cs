@@ -7,7 +7,6 @@ using MathTools;
 using Microsoft.Xna.Framework.Input;
 using TormeBex;
 using PhysicsHandler;
-using RenderLibrary;
 using FarseerPhysics.Dynamics;
 using Enviroment;
 using GameComponents;
@@ -139,7 +138,7 @@ namespace Screens
         public FieldScreen(List<GameComponents.TournamentName> names,
             List<SpriteInstance> flags,
             List<Microsoft.Xna.Framework.Color> playerColors, GAME_MODES mode, RoundOptions roundOptions,
-            List<List<OutfitDefinition>> outfits, int localNetworkedIndex, List<ulong> playerIDs, ulong lobbyID, bool host, int lobbyPlayerCount, bool pubServer)
+            List<List<OutfitDefinition>> outfits, int localNetworkedIndex = -1, List<ulong> playerIDs = null, ulong lobbyID = 0, bool host = true, int lobbyPlayerCount = 8, bool pubServer = true)
             : base(false, false, false)
         {
             RandSeeds = new List<int>();
@@ -358,7 +357,7 @@ namespace Screens
                 m_ground[0].Alpha = 0;
             }
 
-            m_Bg = new SkyDrawer(RandomGenIncon.GetRand, RandomGenIncon.GetRandInt, (new Vector2(0, m_roundOptions.MaxWind)).Rotate(m_roundOptions.WindDirection));
+            m_Bg = new SkyDrawer(RandomGenIncon.GetRand, RandomGenIncon.GetRandInt, VectorTools.Rotate(new Vector2(0, m_roundOptions.MaxWind), m_roundOptions.WindDirection));
 
             PhysicsObjectManager.Initialize(400 * m_roundOptions.Gravity, 200);
 
@@ -1557,7 +1556,7 @@ namespace Screens
             Vector2 wind = default(Vector2);
             // Wind is added to non-sensor parts of the active climber as a velocity change scaled
             // by frame time.
-            wind = ((new Vector2(0, m_roundOptions.MaxWind * gameTime.FractionOfSecond)).Rotate(m_roundOptions.WindDirection));
+            wind = VectorTools.Rotate(new Vector2(0, m_roundOptions.MaxWind * gameTime.FractionOfSecond), m_roundOptions.WindDirection);
             for (int i = 0; i < m_playerShape.m_phyObjs.Count; i++)
             {
                 if (!m_playerShape.m_phyObjs[i].Sensor)

@@ -13,6 +13,10 @@ namespace Screens
         HANGING_DASH,
         CLOCK_FIELD,
         /// <summary>
+        /// A field with one spawn zone; FieldScreen tests for it, and no menu starts it.
+        /// </summary>
+        FIELD_BASIC,
+        /// <summary>
         /// Count of modes; keep last so loops over modes stop before it.
         /// </summary>
         MAX

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Renderer;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Storage;
 using Microsoft.Xna.Framework.Input;
 
 namespace Screens

@@ -44,7 +44,7 @@ namespace Screens
         /// </summary>
         int m_timer = 1000;
 
-        public GameController(GameComponents.TournamentName name, bool isLocal, int bannedController, ulong idToWaitOn, bool networked, FieldScreen s)
+        public GameController(GameComponents.TournamentName name, bool isLocal, int bannedController, ulong idToWaitOn = 0, bool networked = false, FieldScreen s = null)
             : base(false, true, false)
         {
             m_field = s;

@@ -6,7 +6,6 @@ using FarseerPhysics.Dynamics;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Renderer;
-using Text_Functions;
 using GameComponents;
 using Microsoft.Xna.Framework.Input;
 using Steam;

@@ -21,7 +21,7 @@ namespace Screens
             // A value of zero or more means some input was detected, and the screen closes.
             if (ControlManager.DetectInput() >= 0)
             {
-                Screen.ScreenStorage.PopScreen("");
+                ScreenStorage.PopScreen("");
             }
         }
         public override void Update(TimeTracker gameTime)

@@ -7,22 +7,14 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Net;
-using Microsoft.Xna.Framework.Storage;
 using PhysicsHandler;
-using Dynamics;
 using FarseerPhysics.Dynamics;
-using FarseerPhysics.DynamicsPhysicsEngine;
 using FarseerPhysics.Dynamics.Contacts;
-using Microsoft.Xna.Framework.GamerServices;
 using TormeBex;
 using Renderer;
 using GameComponents;
 using MathTools;
 
-using MouseTools;
-using KeyboardUtil;
-using KeyBoardHelper;
 
 namespace Screens
 {

@@ -12,7 +12,6 @@ using FarseerPhysics.Dynamics.Joints;
 using GameComponents;
 using TormeBex;
 using MusicPlayer;
-using Coroutine;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Audio;
 
@@ -102,8 +101,8 @@ namespace Screens
                 float b = RandomGenIncon.GetRand(0f, 1f);
                 b *= b;
                 b = 1 - b;
-                Vector3 black = new Vector3(new Color(253, 200, 158).ToVector3()),
-                    white = new Vector3(new Color(68, 34, 6).ToVector3());
+                Vector3 black = new Color(253, 200, 158).ToVector3(),
+                    white = new Color(68, 34, 6).ToVector3();
 
                 m_Sensors.Add(new List<PhysicalRepresentation>());
 

@@ -7,7 +7,6 @@ using Microsoft.Xna.Framework.Input;
 using MusicPlayer;
 using PhysicsHandler;
 using TormeBex;
-using Render2;
 using Renderer;
 
 namespace Screens

@@ -10,7 +10,6 @@ namespace Screens
     using System;
     using System.Linq;
 
-    using Physics;
 
     using GameComponents;
     using GameplayComponents;

@@ -1,6 +1,5 @@
 using Renderer;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Storage;
 using System.Linq;
 using Microsoft.Xna.Framework.Input;
 using FarseerPhysics.Factories;
@@ -243,7 +242,7 @@ namespace Screens
             }
 
             //handles base menu animations while networking
-            NetworkHandler.Update(gameTime);
+            NetworkHandler.Update(gameTime, false);
 
             if ( NetworkHandler.IsNetworked)
             {

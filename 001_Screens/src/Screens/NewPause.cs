@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Renderer;
@@ -27,7 +26,7 @@ namespace Screens
         /// The menu keeps m_text and m_actions as parallel lists, so a label and its action always
         /// share an index. Restart is only offered offline.
         /// </summary>
-        public NewPause(int controller, bool networked, GameComponents.RoundTimer roundTimer, System.UInt64 lobbyID)
+        public NewPause(int controller, bool networked, GameComponents.RoundTimer roundTimer = null, System.UInt64 lobbyID = 0)
             : base(networked, true, false)
         {
             m_networked = networked;
@@ -70,7 +69,7 @@ namespace Screens
             // popped with the same tag so the signal is passed down the stack.
             if (!Game1.IsTrial() && applicatorInfo == "ErrorOccured")
             {
-                ScreenManager.ScreenStorage.PopScreen("ErrorOccured");
+                ScreenStorage.PopScreen("ErrorOccured");
             }
         }
 
@@ -81,12 +80,12 @@ namespace Screens
 
         public void Resume()
         {
-            ScreenManager.ScreenStorage.PopScreen("");
+            ScreenStorage.PopScreen("");
         }
 
         public void Restart()
         {
-            ScreenManager.ScreenStorage.PopScreen("Restart");
+            ScreenStorage.PopScreen("Restart");
         }
 
         /// <summary>
@@ -98,15 +97,15 @@ namespace Screens
             // once ScreenCount reaches zero.
             do
             {
-                if (ScreenManager.ScreenStorage.PeekScreen() is FieldScreen)
+                if (ScreenStorage.PeekScreen() is FieldScreen)
                 {
-                    ((FieldScreen)ScreenManager.ScreenStorage.PeekScreen()).Leave();
+                    ((FieldScreen)ScreenStorage.PeekScreen()).Leave();
                 }
                 else
                 {
-                    ScreenManager.ScreenStorage.PopScreen("");
+                    ScreenStorage.PopScreen("");
                 }
-            } while (ScreenManager.ScreenStorage.ScreenCount() > 0);
+            } while (ScreenStorage.ScreenCount() > 0);
             // Resets the camera to the origin at zoom 1 so the new menu is not drawn at the
             // match's camera position.
             Renderer.SceneRenderer.MoveCamera(new Vector2(0, 0), 0.0f, 1.0f);

@@ -13,7 +13,6 @@ using FarseerPhysics.Dynamics;
 using FarseerPhysics.Dynamics.Contacts; 
 using FarseerPhysics;
 using GameComponents;
-using UpgradeSystems;
 using FarseerPhysics.Factories;
 using FarseerPhysics.Collision.Shapes;
 

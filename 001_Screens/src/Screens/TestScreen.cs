@@ -48,7 +48,7 @@ namespace Screens
             }
             if (ControlManager.KeyPressed(Microsoft.Xna.Framework.Input.Keys.Escape))
             {
-                Screen.ScreenStorage.PopScreen("");
+                ScreenStorage.PopScreen("");
             }
         }
         public override void Update(TimeTracker gameTime)

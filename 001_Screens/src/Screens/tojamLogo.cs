@@ -1,6 +1,5 @@
 using Renderer;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Storage;
 
 namespace Screens
 {

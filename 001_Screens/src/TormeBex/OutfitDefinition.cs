@@ -6,7 +6,6 @@ using System.IO;
 using Renderer;
 using Microsoft.Xna.Framework.Graphics;
 using GameComponents;
-using DataStructures;
 
 namespace TormeBex
 {

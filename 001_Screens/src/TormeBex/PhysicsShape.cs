@@ -33,7 +33,7 @@ namespace TormeBex
             UpdateSpriteTimer(gameTime);
             // The offset is rotated by the host sprite's angle so the sticker keeps its place as
             // the part spins.
-            m_spr.Position = spr.Position + m_offset.Rotate(spr.Rotation);
+            m_spr.Position = spr.Position + VectorTools.Rotate(m_offset, spr.Rotation);
             m_spr.Rotation = spr.Rotation;
         }
         public void UpdateSpriteTimer(TimeTracker gameTime)
@@ -148,7 +148,7 @@ namespace TormeBex
                 sprites[i] = sprite;
             }
         }
-        public PhysicsShape(PhysicsShapeDefinition shape, bool genSprites)
+        public PhysicsShape(PhysicsShapeDefinition shape, bool genSprites = false)
         {
             List<PhysicsObtuseShape> array = shape.m_shapes;
             PhysicsJoints joints = shape.m_joints;
@@ -322,7 +322,7 @@ namespace TormeBex
             for (int i = 0; i < sprites.Count; i++)
             {
                 sprites[i].Rotation = m_phyObjs[i].Rotation;
-                sprites[i].Position = m_phyObjs[i].Position - offsets[i].Rotate(m_phyObjs[i].Rotation);
+                sprites[i].Position = m_phyObjs[i].Position - VectorTools.Rotate(offsets[i], m_phyObjs[i].Rotation);
                 // Rotation is kept in (0, 2π]; an angle of exactly 0 becomes 2π.
                 while (sprites[i].Rotation >= Math.PI * 2)
                 {

@@ -709,6 +709,22 @@ namespace TormeBex
         }
 
         /// <summary>
+        /// Reads what Save wrote: the shape count, the shapes, then the joints, scaled by scale.
+        /// Both callers pass 0 as the last argument, which nothing reads.
+        /// </summary>
+        public PhysicsShapeDefinition(System.IO.BinaryReader reader, string shapeName, float scale, int unused)
+        {
+            m_shapeName = shapeName;
+            m_shapes = new List<PhysicsObtuseShape>();
+            int count = reader.ReadInt32();
+            for (int i = 0; i < count; i++)
+            {
+                m_shapes.Add(new PhysicsObtuseShape(reader, scale));
+            }
+            m_joints = new PhysicsJoints(reader, scale);
+        }
+
+        /// <summary>
         /// Adds an empty polygon; until it has three or more points Save will leave it out if it is
         /// the last shape.
         /// </summary>

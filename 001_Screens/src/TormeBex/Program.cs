@@ -14,7 +14,8 @@ namespace TormeBex
         /// </summary>
         static void Main(string[] args)
         {
-            LoadLibrary("SteamOverlay32.dll");
+            if (OperatingSystem.IsWindows())
+                LoadLibrary("SteamOverlay32.dll");
             try
             {
                 if (args != null)

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Renderer;
-using MyCollectionExtensions;
 using MathTools;
 using Microsoft.Xna.Framework;
 
@@ -15,8 +14,8 @@ namespace VisualMods
     {
         PatternedBox m_box;
 
-        public WoodGrainBox(Vector2 pos, Vector2 scale, float edgeScale, float rotation, float depth, Color c, float border, bool verticalGrain,
-            float areaFrequency, float shardScale)
+        public WoodGrainBox(Vector2 pos, Vector2 scale, float edgeScale, float rotation, float depth, Color c, float border, bool verticalGrain = false,
+            float areaFrequency = 20000, float shardScale = 1)
         {
             List<SpriteImage> imageLib = new List<SpriteImage>();
 

@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Steamworks;
-using System.Windows.Forms;
 using System.Text;
 using MusicPlayer;
 using MathTools;

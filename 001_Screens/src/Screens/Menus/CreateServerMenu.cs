@@ -5,15 +5,11 @@ using GameComponents;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Net;
-using Microsoft.Xna.Framework.Storage;
-using Screens.menus;
+using menus;
 using Steamworks;
 using Steam;
-using Ionic.Zlib;
 
 namespace Screens.Menus
 {

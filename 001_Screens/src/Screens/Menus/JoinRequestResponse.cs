@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Renderer;
-using Screens.menus;
+using menus;
 using Steamworks;
 using Steam;
 using GameComponents;

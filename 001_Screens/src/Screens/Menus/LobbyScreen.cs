@@ -12,7 +12,6 @@ using TormeBex;
 using GameComponents;
 using PhysicsHandler;
 
-using menus = GameComponents.Menus;
 
 namespace Screens.Menus
 {

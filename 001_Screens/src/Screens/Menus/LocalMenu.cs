@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using menus;
 using MathTools;
-using DataStructures;
 
 namespace Screens.Menus
 {

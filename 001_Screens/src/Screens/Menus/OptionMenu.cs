@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ComponentBind;
 using Enviroment;
-using Components;
 using Microsoft.Xna.Framework;
 using FarseerPhysics.Factories;
 using VisualMods;

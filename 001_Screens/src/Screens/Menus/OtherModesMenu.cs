@@ -44,8 +44,8 @@ namespace Screens.Menus
         }
         public void GoBack()
         {
-            Screen.ScreenStorage.PopScreen("");
-            new Screens.TopMenu();
+            ScreenStorage.PopScreen("");
+            new Screens.Menus.TopMenu();
         }
         public override void Draw(TimeTracker gameTime)
         {
@@ -63,13 +63,13 @@ namespace Screens.Menus
         }
         public void PlaySingle()
         {
-            Screen.ScreenStorage.PopScreen("");
-            new Screens.SinglePlayerModes();
+            ScreenStorage.PopScreen("");
+            new Screens.Menus.SinglePlayerModes();
         }
         public void PlayMulti()
         {
-            Screen.ScreenStorage.PopScreen("");
-            new Screens.Tournaments();
+            ScreenStorage.PopScreen("");
+            new Screens.Menus.Tournaments();
         }
     }
 
@@ -135,7 +135,7 @@ namespace Screens.Menus
                                     SaveManager.ButtonsUsed[k] = Microsoft.Xna.Framework.Input.Buttons.Start;
                             }
                         }
-                        Screen.ScreenStorage.PopScreen("");
+                        ScreenStorage.PopScreen("");
                         new Screens.Menus.ButtonMenu();
                         // The settings are saved whether a button was assigned or the back button
                         // was pressed.
@@ -145,7 +145,7 @@ namespace Screens.Menus
                 }
                 if (ControlManager.PressedBackButton(i))
                 {
-                    Screen.ScreenStorage.PopScreen("");
+                    ScreenStorage.PopScreen("");
                     new Screens.Menus.ButtonMenu();
                     SaveManager.Save();
                     return;

@@ -1,7 +1,7 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Renderer;
-using Screens.menus;
+using menus;
 using System;
 using System.Collections.Generic;
 

@@ -3,10 +3,7 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Renderer;
 using Screens;
-using Screens.MenusJr;
 using GameComponents;
-using Screens.Objects;
-using Screens.Subscreens;
 using menus;
 using TormeBex;
 namespace Screens.Menus

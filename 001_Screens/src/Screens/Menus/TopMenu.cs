@@ -5,16 +5,12 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 using MathTools;
 using Renderer;
-using MyCollectionExtensions;
-using ControlSchemes;
 using menus;
-using ParticleTest;
 using Screens.Menus;
 #endregion
 
@@ -33,11 +29,11 @@ namespace Screens.Menus
         {
             // Entering the main menu marks the player as no longer in an online server.
             Steam.P2PNetworking.InServer = false;
-            ControlComponents.ControlManager.ActiveMenuIndex = 0;
+            ControlManager.ActiveMenuIndex = 0;
 
             MusicPlayer.Mp3MusicPlayer.Initialize("incompetech/Eighties Action", true, false);
             // Saved music volume is scaled by 0.1 before being passed to the player.
-            MusicPlayer.Mp3MusicPlayer.Volume = GameComponents.SaveManager.MusicVolume * .1f;
+            MusicPlayer.Mp3MusicPlayer.Volume = SaveManager.MusicVolume * .1f;
 
             List<string> battleModeTltip = new List<string>();
             battleModeTltip.Add("Play the real deal in");
@@ -73,7 +69,7 @@ namespace Screens.Menus
                 m_menu.AddOption("Play Online", new Action(SelectMany), new Action(PlayOnline), onlineModeTltip);
             m_menu.AddOption("Options", new Action(SelectAction), new Action(OpenOptions), optionTltip);
             // Team customisation is hidden while the SafeForWork setting is on.
-            if (!GameComponents.SaveManager.SafeForWork)
+            if (!SaveManager.SafeForWork)
                 m_menu.AddOption("Customize Team", new Action(SelectAction), new Action(Customize), editClimberTltip);
             m_menu.AddOption("Leaderboards", new Action(SelectAction), new Action(LoadLeaderboard), seePlanetTltip);
 
@@ -136,8 +132,8 @@ namespace Screens.Menus
         {
             ScreenStorage.PopScreen("");
             // Falls back to team 0 when the saved default team index is out of range.
-            if (GameComponents.SaveManager.DefaultTeam >= 0 && GameComponents.SaveManager.OutfitTeamNames.Count > GameComponents.SaveManager.DefaultTeam)
-                new CustomizeMenu(GameComponents.SaveManager.DefaultTeam);
+            if (SaveManager.DefaultTeam >= 0 && SaveManager.OutfitTeamNames.Count > SaveManager.DefaultTeam)
+                new CustomizeMenu(SaveManager.DefaultTeam);
             else
                 new CustomizeMenu(0);
         }

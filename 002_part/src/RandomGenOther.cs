@@ -1,0 +1,4 @@
+/// <summary>
+/// A third local stream (gems, ClockCatcher).
+/// </summary>
+public class RandomGenOther : RandomGen<RandomGenOther> { }
