@@ -128,7 +128,7 @@ namespace GameComponents
         /// playerShapes.Count; anything larger throws, since only one slot is appended. An existing
         /// climber in the slot is only disabled here, not removed from the simulation.
         /// </summary>
-        public static void GeneratePlayer(Vector2 pos, int index, List<PlayerController> players, List<PhysicsShape> playerShapes, List<List<OutfitDefinition>> outfits, List<int> controllers, List<Color> playerColors, RoundOptions roundOptions, Action endTurn, Category collisionCat, OnCollisionEventHandler collideEvent, bool isLocal)
+        public static void GeneratePlayer(Vector2 pos, int index, List<PlayerController> players, List<PhysicsShape> playerShapes, List<List<OutfitDefinition>> outfits, List<int> controllers, List<Color> playerColors, RoundOptions roundOptions, Action endTurn, Category collisionCat, OnCollisionEventHandler collideEvent = null, bool isLocal = true)
         {
             Logger.Log("Generating Player from CommonComponents");
             //remove physics simulation from any current players

@@ -1,0 +1,130 @@
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+using System.Runtime.ExceptionServices;
+using System.Threading;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+
+/// <summary>
+/// The game itself, Game1, running under Xvfb for the tests of the "Game" collection, with a
+/// fresh save in the test's output folder. GL calls must come from the thread that made the
+/// context, so tests hand their work to Run, which executes it on that thread; Frame runs one
+/// real frame of the game with the given keys down and mouse state.
+/// </summary>
+public sealed class GameFixture : IDisposable
+{
+    readonly BlockingCollection<Action> m_work = new BlockingCollection<Action>();
+    Game1 m_game;
+
+    public GameFixture()
+    {
+        Thread thread = new Thread(() =>
+        {
+            foreach (Action a in m_work.GetConsumingEnumerable())
+                a();
+        });
+        thread.IsBackground = true;
+        thread.Start();
+        Run(() =>
+        {
+            Directory.SetCurrentDirectory(AppContext.BaseDirectory);
+            File.Delete("MountSave.sav");
+            ControlManager.FedKeys = new KeyboardState();
+            ControlManager.FedMouse = new MouseState();
+            m_game = new Game1();
+            m_game.RunOneFrame();
+        });
+    }
+
+    public Game1 Game { get { return m_game; } }
+
+    public GraphicsDevice Device { get { return m_game.GraphicsDevice; } }
+
+    /// <summary>
+    /// Runs one frame of the game (Update then Draw) with these keys held and this mouse.
+    /// </summary>
+    public void Frame(MouseState mouse, params Keys[] keys)
+    {
+        ControlManager.FedKeys = new KeyboardState(keys);
+        ControlManager.FedMouse = mouse;
+        m_game.RunOneFrame();
+    }
+
+    public void Frame(params Keys[] keys)
+    {
+        Frame(new MouseState(), keys);
+    }
+
+    /// <summary>
+    /// Runs frames with nothing pressed.
+    /// </summary>
+    public void Frames(int count)
+    {
+        for (int i = 0; i < count; i++)
+            Frame();
+    }
+
+    /// <summary>
+    /// Presses and lets go of a key, a frame each.
+    /// </summary>
+    public void Press(Keys key)
+    {
+        Frame(key);
+        Frame();
+    }
+
+    /// <summary>
+    /// Runs frames until the top screen is of type T, or fails after the given number of frames.
+    /// </summary>
+    public T WaitFor<T>(int maxFrames = 600) where T : Screen
+    {
+        for (int i = 0; i < maxFrames && !(ScreenStorage.PeekScreen() is T); i++)
+            Frame();
+        return Assert.IsType<T>(ScreenStorage.PeekScreen());
+    }
+
+    /// <summary>
+    /// Starts the game over as the settings menu does (Game1.ReInit), then closes the start-up
+    /// notices above the main menu.
+    /// </summary>
+    public Screens.Menus.TopMenu ToTopMenu()
+    {
+        while (ScreenStorage.ScreenCount() > 0)
+            ScreenStorage.PopScreen();
+        m_game.ReInit();
+        while (!(ScreenStorage.PeekScreen() is Screens.Menus.TopMenu))
+            ScreenStorage.PopScreen();
+        Frames(2);
+        return (Screens.Menus.TopMenu)ScreenStorage.PeekScreen();
+    }
+
+    public void Run(Action action)
+    {
+        Exception error = null;
+        using (ManualResetEventSlim done = new ManualResetEventSlim())
+        {
+            m_work.Add(() =>
+            {
+                try { action(); }
+                catch (Exception e) { error = e; }
+                done.Set();
+            });
+            done.Wait();
+        }
+        if (error != null)
+            ExceptionDispatchInfo.Capture(error).Throw();
+    }
+
+    public void Dispose()
+    {
+        Run(() => m_game.Dispose());
+        m_work.CompleteAdding();
+    }
+}
+
+[CollectionDefinition("Game", DisableParallelization = true)]
+public class GameCollection : ICollectionFixture<GameFixture>
+{
+}
