@@ -137,4 +137,75 @@ public class ModeJobTests
             ConfirmResult(RunOutClock(dash), "Height Reached", "feet", "0" + "5 min Dash");
         });
     }
+
+    /// <summary>
+    /// J09: Horizontal Climb and Hanging Dash end when the climber falls in the lava, Long
+    /// Distance Run when its clock runs out; each shows "Distance Reached" and saves it.
+    /// </summary>
+    [Fact]
+    public void J09_DistanceChallengesEndWithDistanceReachedAndSaveTheScore()
+    {
+        m_game.Run(() =>
+        {
+            RoundOptions.IsSpaceOrStorm = 0;
+
+            FieldScreen horizontal = StartSolo(4);
+            Assert.IsType<Enviroment.SidewaysTower>(Field<object>(horizontal, "m_env"));
+            Assert.False(Field<RoundOptions>(horizontal, "m_roundOptions").IsVerticalGoal);
+            CarryClimber(horizontal, new Vector2(800, 400));
+            ConfirmResult(m_game.WaitFor<GameOver>(120), "Distance Reached", "feet", "0Horizontal Climb");
+
+            FieldScreen hanging = StartSolo(5);
+            Assert.IsType<Enviroment.InfiniteCavern>(Field<object>(hanging, "m_env"));
+            Assert.InRange(Clock(hanging).Time, 110000, 120000);
+            CarryClimber(hanging, new Vector2(800, 400));
+            string line = ConfirmResult(m_game.WaitFor<GameOver>(120), "Distance Reached", "feet", "0Hanging Dash");
+            // The climber locked in where it fell, past x = 800: (800 + 500) / 41 feet at least.
+            Assert.True(SaveManager.Scores["0Hanging Dash"][0] >= 31, line);
+
+            FieldScreen run = StartSolo(6);
+            Assert.IsType<Enviroment.RunField>(Field<object>(run, "m_env"));
+            ConfirmResult(RunOutClock(run), "Distance Reached", "feet", "0Long Distance Run");
+        });
+    }
+
+    /// <summary>The first collectible of a coin or gem environment, by its physics body.</summary>
+    static Vector2 FirstPrize(FieldScreen field, string list)
+    {
+        object prize = Field<IList>(Field<object>(field, "m_env"), list)[0];
+        return ((PhysicalRepresentation)prize.GetType().GetProperty("Obj").GetValue(prize)).Position;
+    }
+
+    /// <summary>
+    /// J10: Coin Collect and Gem Collection: touching the coin or gem raises the score, which the
+    /// round ends with as "Final Score" and saves.
+    /// </summary>
+    [Fact]
+    public void J10_CollectionChallengesCountWhatIsGrabbedAndSaveTheScore()
+    {
+        m_game.Run(() =>
+        {
+            RoundOptions.IsSpaceOrStorm = 0;
+
+            FieldScreen coins = StartSolo(1);
+            Enviroment.Enviroment course = Field<Enviroment.Enviroment>(coins, "m_env");
+            Assert.IsType<Enviroment.ObstacleCourse>(course);
+            Assert.Equal(0, course.GetScore());
+            CarryClimber(coins, FirstPrize(coins, "m_coinKinis"));
+            for (int i = 0; i < 120 && course.GetScore() == 0; i++)
+                m_game.Frame();
+            Assert.Equal(1, course.GetScore());
+            Assert.Equal("Final Score 1 points", ConfirmResult(RunOutClock(coins), "Final Score", "points", "0Coin Collect"));
+
+            FieldScreen gems = StartSolo(2);
+            Enviroment.Enviroment room = Field<Enviroment.Enviroment>(gems, "m_env");
+            Assert.IsType<Enviroment.GemRoom>(room);
+            Assert.False(Field<RoundOptions>(gems, "m_roundOptions").HasGoat);
+            CarryClimber(gems, FirstPrize(gems, "m_gems"));
+            for (int i = 0; i < 120 && room.GetScore() == 0; i++)
+                m_game.Frame();
+            Assert.Equal(1, room.GetScore());
+            Assert.Equal("Final Score 1 points", ConfirmResult(RunOutClock(gems), "Final Score", "points", "0Gem Field"));
+        });
+    }
 }
