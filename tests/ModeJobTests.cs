@@ -208,4 +208,47 @@ public class ModeJobTests
             Assert.Equal("Final Score 1 points", ConfirmResult(RunOutClock(gems), "Final Score", "points", "0Gem Field"));
         });
     }
+
+    /// <summary>
+    /// J11: Man Crafting has no clock; End Turn sets the climber down as a statue wherever it is
+    /// (no grip or line to beat, only outside the spawn zones) and hands over a fresh climber;
+    /// the player leaves through the pause menu, with nothing saved.
+    /// </summary>
+    [Fact]
+    public void J11_ManCraftingBuildsFreelyWithoutAClock()
+    {
+        m_game.Run(() =>
+        {
+            RoundOptions.IsSpaceOrStorm = 0;
+            int savedKeys = SaveManager.Scores.Count;
+
+            FieldScreen craft = StartSolo(7);
+            Assert.Equal(GAME_MODES.TUTORIAL, Field<GAME_MODES>(craft, "m_mode"));
+            Assert.IsType<Enviroment.DefaultField>(Field<object>(craft, "m_env"));
+            Assert.False(craft.TimerCondition);
+            int clock = Clock(craft).Time;
+            List<PhysicsShape> statues = Field<List<PhysicsShape>>(craft, "m_statues");
+            Assert.Single(statues); // the goat
+
+            // In the spawn zone, End Turn does nothing.
+            m_game.Press(SaveManager.KeysUsed[4]);
+            Assert.Single(statues);
+
+            // Out in the open, high in the air and holding nothing, it sets the climber down.
+            CarryClimber(craft, new Vector2(0, -300));
+            m_game.Frames(2);
+            PhysicsShape first = Field<PhysicsShape>(craft, "m_playerShape");
+            m_game.Press(SaveManager.KeysUsed[4]);
+            Assert.Equal(2, statues.Count);
+            Assert.NotSame(first, Field<PhysicsShape>(craft, "m_playerShape"));
+            Assert.Same(craft, ScreenStorage.PeekScreen());
+            Assert.Equal(clock, Clock(craft).Time);
+
+            m_game.Press(Keys.Escape);
+            m_game.WaitFor<NewPause>(5);
+            PressAll(Keys.Down, Keys.Down, Keys.Enter);
+            m_game.WaitFor<TopMenu>(5);
+            Assert.Equal(savedKeys, SaveManager.Scores.Count);
+        });
+    }
 }
