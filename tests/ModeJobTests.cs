@@ -251,4 +251,130 @@ public class ModeJobTests
             Assert.Equal(savedKeys, SaveManager.Scores.Count);
         });
     }
+
+    /// <summary>TopMenu > Basic Mounting > Custom Climb.</summary>
+    void ToCustomClimb()
+    {
+        m_game.ToTopMenu();
+        PressAll(Keys.Enter);
+        m_game.WaitFor<BasicClimbs>();
+        PressAll(Keys.Down, Keys.Down, Keys.Enter);
+        m_game.WaitFor<SurvivalSettingsMenu>();
+    }
+
+    /// <summary>On a NameEntry: starts it with Enter, types the letters, accepts with Enter.</summary>
+    void EnterName(string letters)
+    {
+        m_game.WaitFor<NameEntry>(5);
+        m_game.Press(Keys.Enter);
+        foreach (char c in letters)
+            m_game.Press((Keys)c);
+        m_game.Press(Keys.Enter);
+    }
+
+    /// <summary>
+    /// J06: a Custom Climb with every option cycled once (Horizontal, Space, Short, Random) and
+    /// two players, played until the first player falls in the lava: the other one wins, and
+    /// nothing is saved.
+    /// </summary>
+    [Fact]
+    public void J06_CustomClimbStartsWithItsOptionsAndEndsWithAWinner()
+    {
+        m_game.Run(() =>
+        {
+            RoundOptions.IsSpaceOrStorm = 0;
+            int savedKeys = SaveManager.Scores.Count;
+            try
+            {
+                ToCustomClimb();
+                PressAll(Keys.Enter, Keys.Down, Keys.Enter, Keys.Down, Keys.Enter, Keys.Down, Keys.Enter, Keys.Down, Keys.Enter);
+                EnterName("AB");
+                if (ScreenStorage.PeekScreen() is SelectTeam)
+                    m_game.Press(Keys.Enter);
+                m_game.Press(Keys.Enter); // Add Player
+                EnterName("CD");
+                if (ScreenStorage.PeekScreen() is SelectTeam)
+                    m_game.Press(Keys.Enter);
+                PressAll(Keys.Down, Keys.Enter); // Begin Match
+
+                m_game.WaitFor<GameController>(5);
+                FieldScreen field = (FieldScreen)typeof(GameController).GetField("m_field", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ScreenStorage.PeekScreen());
+                Assert.Equal(GAME_MODES.HORIZ_BASIC_MIN, Field<GAME_MODES>(field, "m_mode"));
+                Assert.IsType<Enviroment.SidewaysTower>(Field<object>(field, "m_env"));
+                RoundOptions options = Field<RoundOptions>(field, "m_roundOptions");
+                Assert.Equal((false, 0.5f, 40000, 1), (options.IsVerticalGoal, options.Gravity, options.TurnTime, options.SpawnRules));
+                List<string> names = Field<List<string>>(field, "m_playerNames");
+                Assert.Equal(new[] { "AB", "CD" }, names.Select(n => n.Trim()).OrderBy(n => n));
+
+                m_game.Frames(62);
+                m_game.Press(SaveManager.KeysUsed[4]);
+                m_game.WaitFor<FieldScreen>(5);
+                CarryClimber(field, new Vector2(800, 400));
+                GameOver over = m_game.WaitFor<GameOver>(120);
+                Assert.Contains(names[1] + " Wins", DrawnTexts(over));
+                m_game.Press(SaveManager.KeysUsed[4]);
+                m_game.WaitFor<TopMenu>(5);
+                Assert.Equal(savedKeys, SaveManager.Scores.Count);
+            }
+            finally
+            {
+                RoundOptions.IsSpaceOrStorm = 0;
+            }
+        });
+    }
+
+    /// <summary>
+    /// J07: each player types a name (Backspace deletes, an empty name is refused, ten letters
+    /// at most), gets a flag and picks a saved team or the default one; the match starts with
+    /// that list, each name keeping its flag and team.
+    /// </summary>
+    [Fact]
+    public void J07_NameEntryBuildsThePlayerListWithFlagsAndTeams()
+    {
+        m_game.Run(() =>
+        {
+            RoundOptions.IsSpaceOrStorm = 0;
+            List<OutfitDefinition> reds = new List<OutfitDefinition> { new OutfitDefinition(true) };
+            SaveManager.Outfits.Add(reds);
+            SaveManager.OutfitTeamNames.Add("Reds");
+            try
+            {
+                ToCustomClimb();
+                PressAll(Keys.Down, Keys.Down, Keys.Down, Keys.Down, Keys.Enter);
+                NameEntry first = m_game.WaitFor<NameEntry>(5);
+                PressAll(Keys.Enter, Keys.Enter); // start, then an empty name
+                Assert.False(Field<bool>(first, "m_bChoseName"));
+                PressAll(Keys.Z, Keys.O, Keys.E, Keys.Back, Keys.Enter);
+                m_game.WaitFor<SelectTeam>(5);
+                for (int i = 0; i < SaveManager.Outfits.Count; i++)
+                    m_game.Press(Keys.Down); // past "Default Team" to "Load team Reds"
+                m_game.Press(Keys.Enter);
+                Assert.Same(first, ScreenStorage.PeekScreen());
+                m_game.Press(Keys.Enter); // Add Player
+
+                EnterName("MAXIMILIANS");
+                m_game.WaitFor<SelectTeam>(5);
+                m_game.Press(Keys.Enter); // Default Team
+                PressAll(Keys.Down, Keys.Enter); // Begin Match
+
+                m_game.WaitFor<GameController>(5);
+                FieldScreen field = (FieldScreen)typeof(GameController).GetField("m_field", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ScreenStorage.PeekScreen());
+                Assert.Equal(GAME_MODES.BASIC_MIN, Field<GAME_MODES>(field, "m_mode"));
+                List<TournamentName> names = Field<List<TournamentName>>(field, "m_tourneyNames");
+                List<List<OutfitDefinition>> outfits = Field<List<List<OutfitDefinition>>>(field, "m_outfits");
+                List<SpriteInstance> flags = Field<List<SpriteInstance>>(field, "m_flags");
+                Assert.Equal(new[] { "MAXIMILIAN", "ZO" }, names.Select(n => n.FirstName).OrderBy(n => n));
+                int zo = names.FindIndex(n => n.FirstName == "ZO");
+                Assert.Same(reds, outfits[zo]);
+                Assert.Empty(outfits[1 - zo]);
+                Assert.All(flags, Assert.NotNull);
+            }
+            finally
+            {
+                int team = SaveManager.Outfits.IndexOf(reds);
+                SaveManager.Outfits.RemoveAt(team);
+                SaveManager.OutfitTeamNames.RemoveAt(team);
+            }
+        });
+    }
 }
