@@ -324,7 +324,8 @@ public class ModeJobTests
     }
 
     /// <summary>
-    /// J07: each player types a name (Backspace deletes, an empty name is refused, ten letters
+    /// J07: each player types a name by keyboard or mouse (Backspace deletes, an empty name is
+    /// refused, ten letters
     /// at most), gets a flag and picks a saved team or the default one; the match starts with
     /// that list, each name keeping its flag and team.
     /// </summary>
@@ -352,7 +353,15 @@ public class ModeJobTests
                 Assert.Same(first, ScreenStorage.PeekScreen());
                 m_game.Press(Keys.Enter); // Add Player
 
-                EnterName("MAXIMILIANS");
+                // The second player clicks the M cell of the letter grid, then types the rest.
+                m_game.WaitFor<NameEntry>(5);
+                m_game.Press(Keys.Enter);
+                Vector2 m = (new Vector2(-200, -100 + 2 * 50) + SceneRenderer.GetScreenDim() / 2) * new Vector2(m_game.Device.PresentationParameters.BackBufferWidth, m_game.Device.PresentationParameters.BackBufferHeight) / SceneRenderer.GetScreenDim();
+                m_game.Frame(new MouseState((int)m.X, (int)m.Y, 0, ButtonState.Pressed, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released));
+                m_game.Frame(new MouseState((int)m.X, (int)m.Y, 0, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released));
+                foreach (char c in "AXIMILIANS")
+                    m_game.Press((Keys)c);
+                m_game.Press(Keys.Enter);
                 m_game.WaitFor<SelectTeam>(5);
                 m_game.Press(Keys.Enter); // Default Team
                 PressAll(Keys.Down, Keys.Enter); // Begin Match
