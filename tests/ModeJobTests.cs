@@ -325,9 +325,8 @@ public class ModeJobTests
 
     /// <summary>
     /// J07: each player types a name by keyboard or mouse (Backspace deletes, an empty name is
-    /// refused, ten letters
-    /// at most), gets a flag and picks a saved team or the default one; the match starts with
-    /// that list, each name keeping its flag and team.
+    /// refused, ten letters at most), gets a flag and picks a saved team or the default one; the
+    /// match starts with that list, each name keeping its flag and team.
     /// </summary>
     [Fact]
     public void J07_NameEntryBuildsThePlayerListWithFlagsAndTeams()
