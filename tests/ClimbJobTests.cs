@@ -1,0 +1,109 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using GameComponents;
+using Microsoft.Xna.Framework.Input;
+using Screens;
+using Screens.Menus;
+
+/// <summary>
+/// The climbing jobs through the game's own menus: the solo Basic Climb (J04), the local 1 vs 1
+/// climb (J05), the pre-turn card (J16), the pause (J17) and the result screen (J18). The
+/// rounds' state is private, so a few reads (and, for the one-minute turn clock, one write) go
+/// through reflection.
+/// </summary>
+[Collection("Game")]
+public class ClimbJobTests
+{
+    readonly GameFixture m_game;
+
+    public ClimbJobTests(GameFixture game)
+    {
+        m_game = game;
+    }
+
+    static T Get<T>(object o, string name)
+    {
+        return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+    }
+
+    static MouseState Cursor(int x, int y)
+    {
+        return new MouseState(x, y, 0, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released);
+    }
+
+    /// <summary>Main menu > Basic Mounting > the option at row, up to the first turn's card.</summary>
+    GameController StartClimb(int row)
+    {
+        RoundOptions.IsSpaceOrStorm = 0;
+        m_game.ToTopMenu();
+        m_game.Press(Keys.Enter);
+        m_game.WaitFor<BasicClimbs>();
+        for (int i = 0; i < row; i++)
+            m_game.Press(Keys.Down);
+        m_game.Press(Keys.Enter);
+        return m_game.WaitFor<GameController>(5);
+    }
+
+    /// <summary>Waits out the card's one-second guard and starts the turn with End Turn.</summary>
+    FieldScreen TakeCard()
+    {
+        m_game.WaitFor<GameController>(5);
+        m_game.Frames(62);
+        m_game.Press(Keys.Space);
+        return m_game.WaitFor<FieldScreen>(2);
+    }
+
+    /// <summary>
+    /// Crawls the climber rightwards out of the left spawn zone: each limb in turn is held for
+    /// 40 frames with the cursor far to the right, then let go to grip where it lands.
+    /// </summary>
+    void CrawlOutOfSpawn(FieldScreen f)
+    {
+        Keys[] limbs = { Keys.D, Keys.S, Keys.A, Keys.W };
+        for (int i = 0; i < 900 && (i < 60 || Get<bool>(f, "m_inBadArea")); i++)
+            m_game.Frame(Cursor(1200, 400), i % 50 < 40 ? new[] { limbs[(i / 50) % 4] } : new Keys[0]);
+        Assert.False(Get<bool>(f, "m_inBadArea"));
+    }
+
+    static void ForgetScores(string key)
+    {
+        SaveManager.Scores.Remove(key);
+        SaveManager.ScorePosePositions.Remove(key);
+        SaveManager.ScorePoseRotations.Remove(key);
+    }
+
+    /// <summary>
+    /// J04 + J18: a solo Basic Climb stacks a climber, then ending a turn inside the spawn zone
+    /// ends the run; confirming the result saves the height with its pose and goes to the menu.
+    /// </summary>
+    [Fact]
+    public void J04_SoloBasicClimbStacksEndsAndSavesTheHeightOnConfirm()
+    {
+        m_game.Run(() =>
+        {
+            ForgetScores("0Basic Climb");
+            StartClimb(0);
+            FieldScreen field = TakeCard();
+            IList statues = Get<IList>(field, "m_statues");
+            Assert.Single(statues); // the goat
+
+            CrawlOutOfSpawn(field);
+            m_game.Press(Keys.Space);
+            Assert.Equal(2, statues.Count);
+            Assert.Same(field, ScreenStorage.PeekScreen()); // no card after the first turn
+
+            m_game.Frames(5);
+            m_game.Press(Keys.Space);
+            GameOver over = m_game.WaitFor<GameOver>(2);
+            Assert.Single(Get<List<string>>(over, "m_playerNames"));
+            Assert.False(SaveManager.Scores.ContainsKey("0Basic Climb")); // saved on confirm only
+
+            m_game.Press(Keys.Space);
+            m_game.WaitFor<TopMenu>(2);
+            Assert.Equal(new List<float> { Get<int>(over, "m_shownHeight") }, SaveManager.Scores["0Basic Climb"]);
+            Assert.NotEmpty(SaveManager.ScorePosePositions["0Basic Climb"][0]);
+            Assert.True(System.IO.File.Exists("MountSave.sav"));
+        });
+    }
+}
