@@ -310,7 +310,10 @@ namespace Screens
             {
                 if (ControlManager.PressedButton(0, Buttons.Back) || ControlManager.PressedButton(1, Buttons.Back) || ControlManager.PressedButton(2, Buttons.Back) || ControlManager.PressedButton(3, Buttons.Back) || ControlManager.KeyPressed(Keys.Escape))
                 {
-                    AddScore();
+                    if (m_playerNames.Count == 1)
+                    {
+                        AddScore();
+                    }
                     ScreenStorage.PopScreen("Restart");
                 }
             }
