@@ -106,4 +106,74 @@ public class ClimbJobTests
             Assert.True(System.IO.File.Exists("MountSave.sav"));
         });
     }
+
+    /// <summary>
+    /// J05 + J16 + J18: a 1 vs 1 climb shows each turn's card, which ignores End Turn for its
+    /// first second and then binds the keyboard to that player; a turn that runs out in the spawn
+    /// zone eliminates its player and the other one wins. Esc on the result plays again without
+    /// saving anything, and Esc on the new card leaves to the main menu.
+    /// </summary>
+    [Fact]
+    public void J05_OneVsOneEliminationNamesTheOtherPlayerAndPlaysAgain()
+    {
+        m_game.Run(() =>
+        {
+            ForgetScores("0Basic Climb");
+            GameController card = StartClimb(1);
+            string first = Get<TournamentName>(card, "m_name").GetFullName();
+            m_game.Press(Keys.Space);
+            Assert.Same(card, ScreenStorage.PeekScreen());
+
+            FieldScreen field = TakeCard();
+            Assert.Equal(new List<int> { -1, -2 }, Get<List<int>>(field, "m_playerControls"));
+
+            // Stands for the turn's minute running out, which the test can't wait for.
+            Get<RoundTimer>(field, "m_timer").Time = 0;
+            GameOver over = m_game.WaitFor<GameOver>(2);
+            List<string> names = Get<List<string>>(over, "m_playerNames");
+            Assert.Equal(2, names.Count);
+            Assert.NotEqual(first, names[Get<int>(over, "Loser")]);
+            Assert.Contains(first, names);
+
+            m_game.Press(Keys.Escape);
+            m_game.WaitFor<GameController>(2);
+            Assert.False(SaveManager.Scores.ContainsKey("0Basic Climb"));
+            m_game.Frames(62);
+            m_game.Press(Keys.Escape);
+            m_game.WaitFor<TopMenu>(2);
+            Assert.Equal(1, ScreenStorage.ScreenCount());
+        });
+    }
+
+    /// <summary>
+    /// J17: Esc in a round opens the pause; Resume returns to the same round, Restart rebuilds it
+    /// (with a fresh first-turn card), and Exit to Main Menu leaves for the main menu alone.
+    /// </summary>
+    [Fact]
+    public void J17_PauseResumesRestartsAndExits()
+    {
+        m_game.Run(() =>
+        {
+            StartClimb(0);
+            FieldScreen field = TakeCard();
+            m_game.Press(Keys.Escape);
+            m_game.WaitFor<NewPause>(1);
+            m_game.Press(Keys.Enter);
+            Assert.Same(field, ScreenStorage.PeekScreen());
+
+            m_game.Press(Keys.Escape);
+            m_game.Press(Keys.Down);
+            m_game.Press(Keys.Enter);
+            FieldScreen again = TakeCard();
+            Assert.NotSame(field, again);
+            Assert.Equal(1, ScreenStorage.ScreenCount());
+
+            m_game.Press(Keys.Escape);
+            m_game.Press(Keys.Down);
+            m_game.Press(Keys.Down);
+            m_game.Press(Keys.Enter);
+            m_game.WaitFor<TopMenu>(1);
+            Assert.Equal(1, ScreenStorage.ScreenCount());
+        });
+    }
 }
