@@ -1,6 +1,19 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Screens.Menus;
+using TormeBex;
 
+/// <summary>
+/// Jobs of the main menu, the options and the save file, done through Game1 by keyboard. Each
+/// test starts from the default settings and leaves them so (the save file is in the working
+/// folder).
+/// </summary>
 [Collection("Game")]
 public class MenuJobTests
 {
@@ -9,6 +22,62 @@ public class MenuJobTests
     public MenuJobTests(GameFixture game)
     {
         m_game = game;
+    }
+
+    /// <summary>
+    /// Back to a new player's settings: with no save file, Load gives the defaults.
+    /// </summary>
+    static void Defaults()
+    {
+        File.Delete("MountSave.sav");
+        SaveManager.Load();
+    }
+
+    /// <summary>
+    /// The settings as the save file holds them.
+    /// </summary>
+    static void Reload()
+    {
+        SaveManager.Load();
+        Assert.False(SaveManager.SaveErr);
+    }
+
+    static menus.MenuContainer Menu()
+    {
+        object screen = ScreenStorage.PeekScreen();
+        return (menus.MenuContainer)screen.GetType().GetField("m_menu", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(screen);
+    }
+
+    static List<string> Options()
+    {
+        menus.MenuContainer menu = Menu();
+        return Enumerable.Range(0, menu.MaxIndex + 1).Select(menu.GetText).ToList();
+    }
+
+    /// <summary>
+    /// Goes down the top screen's menu to the option that starts with text and activates it.
+    /// </summary>
+    void Choose(string text)
+    {
+        menus.MenuContainer menu = Menu();
+        for (int i = 0; i <= menu.MaxIndex && !menu.GetText().StartsWith(text); i++)
+            m_game.Press(Keys.Down);
+        Assert.StartsWith(text, menu.GetText());
+        m_game.Press(Keys.Enter);
+    }
+
+    void ToOptions()
+    {
+        m_game.ToTopMenu();
+        Choose("Options");
+        m_game.WaitFor<OptionMenu>();
+    }
+
+    void WritePng(string path, int width, int height)
+    {
+        using (Texture2D tex = new Texture2D(m_game.Device, width, height))
+        using (FileStream file = File.Create(path))
+            tex.SaveAsPng(file, width, height);
     }
 
     /// <summary>J03: the main menu leads to its categories, and back.</summary>
@@ -23,6 +92,228 @@ public class MenuJobTests
             m_game.WaitFor<OtherModes>();
             m_game.Press(Keys.Escape);
             m_game.WaitFor<TopMenu>();
+        });
+    }
+
+    /// <summary>
+    /// J01: a save whose key list is cut short is reset to the defaults; at start-up its notice
+    /// lies on top of the others, above the controller hint, the logo and the main menu, and the
+    /// main menu writes a sound save again.
+    /// </summary>
+    [Fact]
+    public void J01_CorruptSaveIsResetAndItsNoticeComesFirst()
+    {
+        bool wmpMissing = MusicPlayer.Mp3MusicPlayer.m_wmpMissing;
+        m_game.Run(() =>
+        {
+            try
+            {
+                Defaults();
+                SaveManager.SFXVolume = 3;
+                SaveManager.OutfitTeamNames.Add("Lost");
+                SaveManager.Outfits.Add(new List<OutfitDefinition> { new OutfitDefinition(false) });
+                SaveManager.KeysUsed.RemoveAt(4);
+                SaveManager.Save();
+
+                SaveManager.Load();
+                Assert.True(SaveManager.SaveErr);
+                Assert.Equal(7, SaveManager.SFXVolume);
+                Assert.Empty(SaveManager.Outfits);
+                Assert.Equal(new[] { Keys.W, Keys.S, Keys.A, Keys.D, Keys.Space }, SaveManager.KeysUsed);
+
+                // Game1's start: no music player either, so that notice shows too.
+                MusicPlayer.Mp3MusicPlayer.m_wmpMissing = true;
+                while (ScreenStorage.ScreenCount() > 0)
+                    ScreenStorage.PopScreen();
+                m_game.Game.ReInit();
+                List<Type> expected = new List<Type> { typeof(SaveFileError) };
+                if (SoundManager.FailedSound)
+                    expected.Add(typeof(SoundError));
+                expected.Add(typeof(WMPError));
+                if (!Enumerable.Range(0, 4).Any(ControlManager.ControlConn))
+                    expected.Add(typeof(ControllerAsk));
+                expected.Add(typeof(TitleScreen));
+                expected.Add(typeof(TopMenu));
+                List<Type> stack = new List<Type>();
+                while (ScreenStorage.ScreenCount() > 0)
+                {
+                    stack.Add(ScreenStorage.PeekScreen().GetType());
+                    ScreenStorage.PopScreen();
+                }
+                Assert.Equal(expected, stack);
+
+                Reload();
+            }
+            finally
+            {
+                MusicPlayer.Mp3MusicPlayer.m_wmpMissing = wmpMissing;
+                SaveManager.SaveErr = false;
+                Defaults();
+            }
+        });
+    }
+
+    /// <summary>
+    /// J02: a team pack dropped in the game folder becomes a saved team when the main menu is
+    /// built; its images move into the custom folders (replacing one of the same name) and
+    /// TeamInfo.txt is gone.
+    /// </summary>
+    [Fact]
+    public void J02_TeamPackIsImportedWhenTheMainMenuIsBuilt()
+    {
+        m_game.Run(() =>
+        {
+            try
+            {
+                Defaults();
+                WritePng("packface.png", 128, 128);
+                WritePng("packbody.png", 300, 400);
+                File.WriteAllText("custom_bodies/packbody.png", "older");
+                File.WriteAllLines("TeamInfo.txt", new[]
+                {
+                    "Team Pack", "2",
+                    "FaceImg", "packface.png", "FaceNum", "3", "Color", "10", "20", "30", "!",
+                    "BodyImg", "packbody.png", "HatNum", "4", "BodyNum", "5", "!",
+                });
+
+                m_game.ToTopMenu();
+
+                Assert.False(File.Exists("TeamInfo.txt"));
+                Assert.False(File.Exists("packface.png"));
+                Assert.False(File.Exists("packbody.png"));
+                Reload();
+                Assert.Equal(new[] { "Pack" }, SaveManager.OutfitTeamNames);
+                Assert.Equal(0, SaveManager.DefaultTeam);
+                OutfitDefinition first = SaveManager.Outfits[0][0], second = SaveManager.Outfits[0][1];
+                Assert.Equal(2, SaveManager.Outfits[0].Count);
+                Assert.Equal((3, new Color(10, 20, 30), ""), (first.Face, first.SkinTone, first.CustomBody));
+                Assert.Equal((4, 5, ""), (second.Hat, second.Body, second.CustomFace));
+                Assert.Equal("custom_heads/packface.png", first.CustomFace);
+                Assert.Equal("custom_bodies/packbody.png", second.CustomBody);
+                Assert.True(new FileInfo(first.CustomFace).Length > 0);
+                Assert.True(new FileInfo(second.CustomBody).Length > "older".Length);
+            }
+            finally
+            {
+                foreach (string f in new[] { "TeamInfo.txt", "packface.png", "packbody.png", "custom_heads/packface.png", "custom_bodies/packbody.png" })
+                    File.Delete(f);
+                Defaults();
+            }
+        });
+    }
+
+    /// <summary>
+    /// J24: Options > Set Controls > Configure Keyboard: Left Foot takes D, and Right Hand, which
+    /// had D, gets the free W; the keys are saved.
+    /// </summary>
+    [Fact]
+    public void J24_RebindingAKeyMovesTheClashingSlotAndSaves()
+    {
+        m_game.Run(() =>
+        {
+            try
+            {
+                Defaults();
+                ToOptions();
+                Choose("Set Controls");
+                m_game.WaitFor<ControlMenu>();
+                Choose("Configure Keyboard");
+                m_game.WaitFor<KeyboardMenu>();
+                Choose("Left Foot - W");
+                m_game.WaitFor<KeyControlSetter>();
+                m_game.Press(Keys.D);
+                m_game.WaitFor<KeyboardMenu>();
+
+                Assert.Equal("Left Foot - D", Options()[0]);
+                Assert.Equal("Right Hand - W", Options()[3]);
+                Reload();
+                Assert.Equal(new[] { Keys.D, Keys.S, Keys.A, Keys.W, Keys.Space }, SaveManager.KeysUsed);
+            }
+            finally
+            {
+                Defaults();
+            }
+        });
+    }
+
+    /// <summary>
+    /// J25: Options > Settings: the volumes step up and vibration goes off, saved at once; full
+    /// screen off and the 4x3 size restart the game in a 1024x768 window, saved.
+    /// </summary>
+    [Fact]
+    public void J25_SettingsAreAppliedAndSaved()
+    {
+        m_game.Run(() =>
+        {
+            try
+            {
+                Defaults();
+                ToOptions();
+                Choose("Settings");
+                m_game.WaitFor<SettingsMenu>();
+                Choose("SFX Volume: 7");
+                Choose("Music Volume: 7");
+                Choose("Controller Vibration: on");
+                Assert.Equal(0.8f, SoundManager.volumeMod, 3);
+                Assert.Equal(0.8f, MusicPlayer.Mp3MusicPlayer.Volume, 3);
+                Assert.Equal(new[] { "SFX Volume: 8", "Music Volume: 8" }, Options().Take(2));
+                Assert.Equal("Controller Vibration: off", Options()[5]);
+
+                Choose("FullScreen: On");
+                m_game.WaitFor<SettingsMenu>();
+                Choose("Aspect Ratio: 16x9");
+                m_game.WaitFor<SettingsMenu>();
+                Assert.Equal(1, ScreenStorage.ScreenCount());
+                Assert.Equal(new[] { "FullScreen: Off", "Aspect Ratio: 4x3" }, Options().Skip(2).Take(2));
+                Assert.False(m_game.Game.graphics.IsFullScreen);
+                Assert.Equal(1024, m_game.Device.PresentationParameters.BackBufferWidth);
+                Assert.Equal(768, m_game.Device.PresentationParameters.BackBufferHeight);
+
+                Reload();
+                Assert.Equal((8, 8, false, false, 0), (SaveManager.SFXVolume, SaveManager.MusicVolume, SaveManager.Vibration, SaveManager.FullScreen, SaveManager.ResolutionIndex));
+            }
+            finally
+            {
+                Defaults();
+            }
+        });
+    }
+
+    /// <summary>
+    /// J26: Settings > Safe For Work: saved; the main menu drops "Customize Team" and its climber
+    /// wears the suit.
+    /// </summary>
+    [Fact]
+    public void J26_SafeForWorkHidesCustomizingAndDressesClimbersInTheSuit()
+    {
+        m_game.Run(() =>
+        {
+            try
+            {
+                Defaults();
+                m_game.ToTopMenu();
+                Assert.Contains("Customize Team", Options());
+                Choose("Options");
+                m_game.WaitFor<OptionMenu>();
+                Choose("Settings");
+                m_game.WaitFor<SettingsMenu>();
+                Choose("Safe For Work: no");
+                Assert.Equal("Safe For Work: yes", Menu().GetText());
+                Assert.False(TextureContainer.HasPage("images/suit"));
+
+                m_game.Press(Keys.Escape);
+                m_game.WaitFor<OptionMenu>();
+                m_game.Press(Keys.Escape);
+                m_game.WaitFor<TopMenu>();
+                Assert.DoesNotContain("Customize Team", Options());
+                Assert.True(TextureContainer.HasPage("images/suit"));
+                Reload();
+                Assert.True(SaveManager.SafeForWork);
+            }
+            finally
+            {
+                Defaults();
+            }
         });
     }
 }
