@@ -258,6 +258,8 @@ public class MenuJobTests
                 Assert.Equal(0.8f, MusicPlayer.Mp3MusicPlayer.Volume, 3);
                 Assert.Equal(new[] { "SFX Volume: 8", "Music Volume: 8" }, Options().Take(2));
                 Assert.Equal("Controller Vibration: off", Options()[5]);
+                Reload();
+                Assert.Equal((8, 8, false), (SaveManager.SFXVolume, SaveManager.MusicVolume, SaveManager.Vibration));
 
                 Choose("FullScreen: On");
                 m_game.WaitFor<SettingsMenu>();
@@ -270,7 +272,7 @@ public class MenuJobTests
                 Assert.Equal(768, m_game.Device.PresentationParameters.BackBufferHeight);
 
                 Reload();
-                Assert.Equal((8, 8, false, false, 0), (SaveManager.SFXVolume, SaveManager.MusicVolume, SaveManager.Vibration, SaveManager.FullScreen, SaveManager.ResolutionIndex));
+                Assert.Equal((false, 0), (SaveManager.FullScreen, SaveManager.ResolutionIndex));
             }
             finally
             {
@@ -300,6 +302,8 @@ public class MenuJobTests
                 Choose("Safe For Work: no");
                 Assert.Equal("Safe For Work: yes", Menu().GetText());
                 Assert.False(TextureContainer.HasPage("images/suit"));
+                Reload();
+                Assert.True(SaveManager.SafeForWork);
 
                 m_game.Press(Keys.Escape);
                 m_game.WaitFor<OptionMenu>();
@@ -307,11 +311,175 @@ public class MenuJobTests
                 m_game.WaitFor<TopMenu>();
                 Assert.DoesNotContain("Customize Team", Options());
                 Assert.True(TextureContainer.HasPage("images/suit"));
-                Reload();
-                Assert.True(SaveManager.SafeForWork);
             }
             finally
             {
+                Defaults();
+            }
+        });
+    }
+
+    /// <summary>
+    /// J27: Options > Environment cycles Normal, Space, Storm and round again; the choice holds
+    /// while the game runs but is not written to the save.
+    /// </summary>
+    [Fact]
+    public void J27_EnvironmentCyclesAndIsNotSaved()
+    {
+        m_game.Run(() =>
+        {
+            try
+            {
+                Defaults();
+                ToOptions();
+                byte[] saved = File.ReadAllBytes("MountSave.sav");
+                Choose("Environment: Normal");
+                Assert.Equal(("Environment: Space", 1), (Menu().GetText(), GameComponents.RoundOptions.IsSpaceOrStorm));
+                m_game.Press(Keys.Escape);
+                m_game.WaitFor<TopMenu>();
+                Assert.Equal(saved, File.ReadAllBytes("MountSave.sav"));
+                Choose("Options");
+                m_game.WaitFor<OptionMenu>();
+                Choose("Environment: Space");
+                Assert.Equal(("Environment: Storm", 2), (Menu().GetText(), GameComponents.RoundOptions.IsSpaceOrStorm));
+                m_game.Press(Keys.Enter);
+                Assert.Equal(("Environment: Normal", 0), (Menu().GetText(), GameComponents.RoundOptions.IsSpaceOrStorm));
+            }
+            finally
+            {
+                GameComponents.RoundOptions.IsSpaceOrStorm = 0;
+                Defaults();
+            }
+        });
+    }
+
+    /// <summary>
+    /// J28: Options > Change Default Team 1 / 2 pick a saved team or "Default Team" (none); the
+    /// choice is saved and the options menu comes back.
+    /// </summary>
+    [Fact]
+    public void J28_DefaultTeamsArePickedAndSaved()
+    {
+        m_game.Run(() =>
+        {
+            try
+            {
+                Defaults();
+                foreach (string name in new[] { "Reds", "Blues" })
+                {
+                    SaveManager.OutfitTeamNames.Add(name);
+                    SaveManager.Outfits.Add(new List<OutfitDefinition> { new OutfitDefinition(false) });
+                }
+                ToOptions();
+                Choose("Change Default Team 1");
+                m_game.WaitFor<SelectTeam>();
+                Assert.Equal(new[] { "Default Team", "Load team Reds", "Load team Blues" }, Options());
+                Choose("Load team Blues");
+                m_game.WaitFor<OptionMenu>();
+                Choose("Change Default Team 2");
+                m_game.WaitFor<SelectTeam>();
+                Choose("Load team Reds");
+                m_game.WaitFor<OptionMenu>();
+                Reload();
+                Assert.Equal((1, 0), (SaveManager.DefaultTeam, SaveManager.DefaultTeam2));
+
+                Choose("Change Default Team 2");
+                m_game.WaitFor<SelectTeam>();
+                Choose("Default Team");
+                m_game.WaitFor<OptionMenu>();
+                Reload();
+                Assert.Equal((1, -1), (SaveManager.DefaultTeam, SaveManager.DefaultTeam2));
+            }
+            finally
+            {
+                Defaults();
+            }
+        });
+    }
+
+    /// <summary>J35: Options > Credits opens over the options menu; Escape closes it.</summary>
+    [Fact]
+    public void J35_CreditsOpenAndClose()
+    {
+        m_game.Run(() =>
+        {
+            ToOptions();
+            Choose("Credits");
+            m_game.WaitFor<CreditsScreen>();
+            m_game.Press(Keys.Escape);
+            m_game.WaitFor<OptionMenu>();
+            Assert.StartsWith("Credits", Menu().GetText());
+        });
+    }
+
+    /// <summary>
+    /// J36: everything the save holds comes back from Save then Load, the scores as the top three
+    /// with their poses; a save older than version 6 has no vibration flag and loads with the
+    /// default. Key and button art in the game folder replaces the built-in sheets.
+    /// </summary>
+    [Fact]
+    public void J36_SaveAndLoadRoundTripAndCustomArt()
+    {
+        bool steam = Steam.Manager.IsConnectedSteam;
+        m_game.Run(() =>
+        {
+            try
+            {
+                Defaults();
+                Steam.Manager.IsConnectedSteam = false;
+                SaveManager.ResolutionIndex = 0;
+                SaveManager.FullScreen = false;
+                SaveManager.SFXVolume = 2;
+                SaveManager.MusicVolume = 9;
+                SaveManager.SafeForWork = true;
+                SaveManager.Vibration = false;
+                OutfitDefinition outfit = new OutfitDefinition(false) { Face = 5, Hat = 6, Body = 7, SkinTone = new Color(1, 2, 3, 4), CustomFace = "custom_heads/a.png", CustomBody = "custom_bodies/b.png" };
+                SaveManager.OutfitTeamNames.AddRange(new[] { "Alpha", "Beta" });
+                SaveManager.Outfits.Add(new List<OutfitDefinition> { outfit, new OutfitDefinition(false) });
+                SaveManager.Outfits.Add(new List<OutfitDefinition>());
+                SaveManager.DefaultTeam = 1;
+                SaveManager.DefaultTeam2 = 0;
+                SaveManager.KeysUsed = new List<Keys> { Keys.K, Keys.L, Keys.M, Keys.N, Keys.Enter };
+                SaveManager.ButtonsUsed = new List<Buttons> { Buttons.A, Buttons.B, Buttons.X, Buttons.Y, Buttons.Back };
+                foreach (float score in new[] { 5f, 9f, 3f, 7f })
+                    SaveManager.AddScore("Basic Climb", score, new List<float> { score }, new List<Vector2> { new Vector2(score, -score) }, 2);
+
+                Reload();
+                Assert.Equal((0, false, 2, 9, true, false), (SaveManager.ResolutionIndex, SaveManager.FullScreen, SaveManager.SFXVolume, SaveManager.MusicVolume, SaveManager.SafeForWork, SaveManager.Vibration));
+                Assert.Equal(new[] { "Alpha", "Beta" }, SaveManager.OutfitTeamNames);
+                Assert.Equal(new[] { 2, 0 }, SaveManager.Outfits.Select(t => t.Count));
+                OutfitDefinition back = SaveManager.Outfits[0][0];
+                Assert.Equal((5, 6, 7, new Color(1, 2, 3, 4), "custom_heads/a.png", "custom_bodies/b.png"), (back.Face, back.Hat, back.Body, back.SkinTone, back.CustomFace, back.CustomBody));
+                Assert.True(SaveManager.Outfits[0][1].IsNil);
+                Assert.Equal((1, 0), (SaveManager.DefaultTeam, SaveManager.DefaultTeam2));
+                Assert.Equal(new[] { "2Basic Climb" }, SaveManager.Scores.Keys);
+                Assert.Equal(new[] { 9f, 7f, 5f }, SaveManager.Scores["2Basic Climb"]);
+                Assert.Equal(new[] { 9f, 7f, 5f }, SaveManager.ScorePoseRotations["2Basic Climb"].Select(r => r.Single()));
+                Assert.Equal(new[] { 9f, 7f, 5f }, SaveManager.ScorePosePositions["2Basic Climb"].Select(p => p.Single().X));
+                Assert.Equal(new[] { Keys.K, Keys.L, Keys.M, Keys.N, Keys.Enter }, SaveManager.KeysUsed);
+                Assert.Equal(new[] { Buttons.A, Buttons.B, Buttons.X, Buttons.Y, Buttons.Back }, SaveManager.ButtonsUsed);
+
+                // Version 5: the same file without the closing vibration flag.
+                byte[] file = File.ReadAllBytes("MountSave.sav");
+                BitConverter.GetBytes(5).CopyTo(file, 0);
+                File.WriteAllBytes("MountSave.sav", file.Take(file.Length - 1).ToArray());
+                Reload();
+                Assert.Equal((true, 9, 1), (SaveManager.Vibration, SaveManager.MusicVolume, SaveManager.DefaultTeam));
+
+                Defaults();
+                m_game.ToTopMenu();
+                Assert.Equal("images/keySheet", ButtonManager.GetKey(Keys.W).GetSpriteImage().GetSpritePage().Name);
+                Assert.Equal("images/BP3_SSTRIP_64", ButtonManager.GetButton(Buttons.A, true).GetSpriteImage().GetSpritePage().Name);
+                WritePng(ButtonManager.KEY_SHEET_PATH_1, 1024, 1024);
+                WritePng(ButtonManager.BUTTON_SHEET_PATH_BIG, 640, 64);
+                Assert.Equal("customkeysheet1", ButtonManager.GetKey(Keys.W).GetSpriteImage().GetSpritePage().Name);
+                Assert.Equal("custombuttonsbig", ButtonManager.GetButton(Buttons.A, true).GetSpriteImage().GetSpritePage().Name);
+            }
+            finally
+            {
+                File.Delete(ButtonManager.KEY_SHEET_PATH_1);
+                File.Delete(ButtonManager.BUTTON_SHEET_PATH_BIG);
+                Steam.Manager.IsConnectedSteam = steam;
                 Defaults();
             }
         });
