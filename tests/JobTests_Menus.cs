@@ -42,6 +42,9 @@ public class MenuJobTests
         Assert.False(SaveManager.SaveErr);
     }
 
+    /// <summary>
+    /// The top screen's option list.
+    /// </summary>
     static menus.MenuContainer Menu()
     {
         object screen = ScreenStorage.PeekScreen();
@@ -97,8 +100,8 @@ public class MenuJobTests
 
     /// <summary>
     /// J01: a save whose key list is cut short is reset to the defaults; at start-up its notice
-    /// lies on top of the others, above the controller hint, the logo and the main menu, and the
-    /// main menu writes a sound save again.
+    /// lies on top of the others, above the controller hint, the logo and the main menu; the logo
+    /// closes by itself, and the main menu writes a sound save again.
     /// </summary>
     [Fact]
     public void J01_CorruptSaveIsResetAndItsNoticeComesFirst()
@@ -126,22 +129,21 @@ public class MenuJobTests
                 while (ScreenStorage.ScreenCount() > 0)
                     ScreenStorage.PopScreen();
                 m_game.Game.ReInit();
-                List<Type> expected = new List<Type> { typeof(SaveFileError) };
-                if (SoundManager.FailedSound)
-                    expected.Add(typeof(SoundError));
-                expected.Add(typeof(WMPError));
+                List<Type> expected = new List<Type> { typeof(TopMenu), typeof(TitleScreen) };
                 if (!Enumerable.Range(0, 4).Any(ControlManager.ControlConn))
                     expected.Add(typeof(ControllerAsk));
-                expected.Add(typeof(TitleScreen));
-                expected.Add(typeof(TopMenu));
-                List<Type> stack = new List<Type>();
-                while (ScreenStorage.ScreenCount() > 0)
-                {
-                    stack.Add(ScreenStorage.PeekScreen().GetType());
-                    ScreenStorage.PopScreen();
-                }
-                Assert.Equal(expected, stack);
+                expected.Add(typeof(WMPError));
+                if (SoundManager.FailedSound)
+                    expected.Add(typeof(SoundError));
+                expected.Add(typeof(SaveFileError));
+                List<Screen> stack = (List<Screen>)typeof(ScreenStorage).GetField("sm_screens", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+                Assert.Equal(expected, stack.Select(screen => screen.GetType()));
 
+                // The logo closes by itself after 2 s, as the notices above it do.
+                while (!(ScreenStorage.PeekScreen() is TitleScreen))
+                    ScreenStorage.PopScreen();
+                m_game.WaitFor<TopMenu>(200);
+                // The main menu wrote a sound save.
                 Reload();
             }
             finally
@@ -335,6 +337,7 @@ public class MenuJobTests
                 byte[] saved = File.ReadAllBytes("MountSave.sav");
                 Choose("Environment: Normal");
                 Assert.Equal(("Environment: Space", 1), (Menu().GetText(), GameComponents.RoundOptions.IsSpaceOrStorm));
+                Assert.Equal(0.5f, new GameComponents.RoundOptions().Gravity);
                 m_game.Press(Keys.Escape);
                 m_game.WaitFor<TopMenu>();
                 Assert.Equal(saved, File.ReadAllBytes("MountSave.sav"));
@@ -342,6 +345,7 @@ public class MenuJobTests
                 m_game.WaitFor<OptionMenu>();
                 Choose("Environment: Space");
                 Assert.Equal(("Environment: Storm", 2), (Menu().GetText(), GameComponents.RoundOptions.IsSpaceOrStorm));
+                Assert.Equal(400f, new GameComponents.RoundOptions().MaxWind);
                 m_game.Press(Keys.Enter);
                 Assert.Equal(("Environment: Normal", 0), (Menu().GetText(), GameComponents.RoundOptions.IsSpaceOrStorm));
             }
