@@ -276,6 +276,93 @@ public class OnlineJobTests : IDisposable
             Assert.Equal(1, ScreenStorage.ScreenCount());
         });
     }
+
+    /// <summary>Test hosts through the menus; the peer finds and joins the lobby.</summary>
+    LobbyScreen HostWithPeerJoined()
+    {
+        StartPeer();
+        ToOnlineMenu();
+        m_game.Press(Keys.Enter);
+        m_game.WaitFor<CreateServerMenu>(60);
+        m_game.Press(Keys.Down);
+        m_game.Press(Keys.Down);
+        m_game.Press(Keys.Enter);
+        LobbyScreen lobby = m_game.WaitFor<LobbyScreen>(120);
+        PeerPress(Keys.Down, Keys.Down, Keys.Enter);
+        WaitPeer("screen OnlineMenu");
+        PeerPress(Keys.Down, Keys.Enter);
+        WaitPeer("screen LobbyList");
+        PeerPress(Keys.Enter);
+        WaitPeer("screen LobbyScreen");
+        Until(() => Players(lobby).Count == 2, 120, "the peer listed in the lobby");
+        return lobby;
+    }
+
+    /// <summary>A left click at this world point (menus: camera at the origin).</summary>
+    void ClickAt(Vector2 world)
+    {
+        Vector2 dim = SceneRenderer.GetScreenDim();
+        Vector2 res = (Vector2)typeof(ControlManager).GetField("sm_screenRes", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+        Vector2 px = (world + dim / 2 - SceneRenderer.GetCameraPosition() * SceneRenderer.GetCameraZoom()) * res / dim;
+        MouseState up = new MouseState((int)Math.Round(px.X), (int)Math.Round(px.Y), 0, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released);
+        MouseState down = new MouseState(up.X, up.Y, 0, ButtonState.Pressed, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released);
+        m_game.Frame(up);
+        m_game.Frame(down);
+        m_game.Frame(up);
+    }
+
+    /// <summary>
+    /// J22: a canned chat phrase reaches every member of the lobby; the host's "Kick Player"
+    /// sends the kicked client to the kick notice and out of the lobby.
+    /// </summary>
+    [Fact]
+    public void J22_LobbyChatReachesPeerAndKickedPeerSeesKickMessage()
+    {
+        m_game.Run(() =>
+        {
+            LobbyScreen lobby = HostWithPeerJoined();
+            ClickAt(new Vector2(30, -100));         // "Converse"
+            ClickAt(new Vector2(90, -50));          // "Hello!"
+            Until(() => Chat(lobby).Contains("Tester: Hello!"), 120, "own chat line");
+            for (int i = 0; i < 120 && !PeerSaid("chat Tester: Hello!"); i += 10)
+            {
+                PeerSay("chat");
+                m_game.Frames(10);
+            }
+            Assert.True(PeerSaid("chat Tester: Hello!"), "the peer did not get the chat line");
+
+            m_game.Press(Keys.Down);
+            m_game.Press(Keys.Right);
+            m_game.Press(Keys.Right);
+            m_game.Press(Keys.Enter);               // Kick Player
+            LobbyKickScreen kick = m_game.WaitFor<LobbyKickScreen>(30);
+            Assert.Equal("Peer", ((menus.MenuContainer)Field(kick, "m_menu")).GetText(0));
+            m_game.Press(Keys.Enter);
+            m_game.WaitFor<LobbyScreen>(30);
+            WaitPeer("screen KickMessage");
+            Until(() => Players(lobby).Count == 1, 180, "the kicked peer gone from the lobby");
+            Until(() => Chat(lobby).Contains("Tester: Kicking Peer"), 60, "the kick in the chat");
+        });
+    }
+
+    /// <summary>
+    /// J22: joining (here by invite) a lobby made by a build with another network version
+    /// leaves it again and shows the "different version" notice.
+    /// </summary>
+    [Fact]
+    public void J22_LobbyOfOtherNetworkVersionShowsMixedVersions()
+    {
+        m_game.Run(() =>
+        {
+            StartPeer();
+            PeerSay("netver " + (LobbyScreen.NETWORK_VER + 1));
+            PeerHosts();
+            ToOnlineMenu();
+            PeerPress(Keys.Right, Keys.Right, Keys.Enter);   // Invite Friend
+            m_game.WaitFor<MixedVersions>(300);
+            Assert.Equal(2, ScreenStorage.ScreenCount());
+        });
+    }
 }
 
 /// <summary>
