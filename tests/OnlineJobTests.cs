@@ -113,8 +113,11 @@ public class OnlineJobTests : IDisposable
         m_peer.StandardInput.Flush();
     }
 
+    /// <summary>Whether the peer said the line; for "screen X", whether X is its top screen now.</summary>
     bool PeerSaid(string line)
     {
+        if (line.StartsWith("screen "))
+            return PeerLast("screen ") == line;
         lock (m_peerOut)
             return m_peerOut.Contains(line);
     }
@@ -363,12 +366,62 @@ public class OnlineJobTests : IDisposable
             Assert.Equal(2, ScreenStorage.ScreenCount());
         });
     }
+
+    /// <summary>
+    /// J23: the host's "Start Match" takes both peers through the ready wait into the
+    /// networked climb; the player with the first turn lets it run out holding nothing, so
+    /// the other wins, both see the result and both come back to the lobby.
+    /// </summary>
+    [Fact]
+    public void J23_NetworkedMatchEndsInGameOverAndReturnsToLobby()
+    {
+        m_game.Run(() =>
+        {
+            HostWithPeerJoined();
+            for (int i = 0; i < 5; i++)
+                m_game.Press(Keys.Down);
+            m_game.Press(Keys.Enter);               // Start Match
+            m_game.WaitFor<GameController>(300);
+            WaitPeer("screen GameController", 300);
+            FieldScreen field = ((List<Screen>)typeof(ScreenStorage).GetField("sm_screens", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).OfType<FieldScreen>().Single();
+            Assert.True(field.IsNetworked());
+            // Whoever has the first turn takes it (the card ignores input for its first second)
+            // and lets it run out holding nothing: the turn clock (a minute) is wound on to its
+            // last 0.2 s. That player is eliminated and the other wins.
+            bool mine = field.IsLocal();
+            m_game.Frames(65);
+            if (mine)
+            {
+                m_game.Press(SaveManager.KeysUsed[4]);
+                m_game.WaitFor<FieldScreen>(30);
+                object clock = Field(field, "m_timer");
+                clock.GetType().GetProperty("Time").SetValue(clock, 200);
+            }
+            else
+            {
+                PeerPress(Keys.Space);
+                WaitPeer("screen FieldScreen");
+                PeerSay("wind");
+            }
+            GameOver over = m_game.WaitFor<GameOver>(300);
+            // GameOver's "Loser" is the index whose name it shows as "<name> Wins".
+            Assert.Equal(mine ? "Peer" : "Tester", ((List<string>)Field(over, "m_playerNames"))[(int)Field(over, "Loser")].Trim());
+            WaitPeer("screen GameOver", 300);
+            // The host shows the result 10 s (+4 s) before it sends everyone back; wound on too.
+            typeof(GameOver).GetField("timer", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(over, 500);
+            typeof(GameOver).GetField("timer2", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(over, 500);
+            LobbyScreen lobby = m_game.WaitFor<LobbyScreen>(1200);
+            WaitPeer("screen LobbyScreen", 300);
+            Assert.True((bool)Field(lobby, "m_host"));
+        });
+    }
 }
 
 /// <summary>
 /// The other peer's driver, run by the .NET runtime before the game's Main in the child process
 /// (DOTNET_STARTUP_HOOKS) when ONLINE_PEER is set: the real Game1, one frame at a time, input fed
-/// as the tests' fixture does. Stdin: "press Key", "netver N", "chat". Stdout: "screen Name" each
+/// as the tests' fixture does. Stdin: "press Key", "netver N", "chat", "wind" (the turn clock to
+/// its last 0.2 s). Stdout: "screen Name" each
 /// time the top screen changes, "chat line" for each lobby chat line on "chat".
 /// </summary>
 internal class StartupHook
@@ -421,6 +474,14 @@ internal class StartupHook
                         return;
                     if (parts[0] == "press")
                         keys = new[] { Enum.Parse<Keys>(parts[1]) };
+                    if (parts[0] == "wind")
+                    {
+                        foreach (Screen f in ((List<Screen>)typeof(ScreenStorage).GetField("sm_screens", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).OfType<FieldScreen>())
+                        {
+                            object clock = typeof(FieldScreen).GetField("m_timer", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(f);
+                            clock.GetType().GetProperty("Time").SetValue(clock, 200);
+                        }
+                    }
                     if (parts[0] == "netver")
                         LobbyScreen.NETWORK_VER = int.Parse(parts[1]);
                     if (parts[0] == "chat" && ScreenStorage.PeekScreen() is LobbyScreen)
