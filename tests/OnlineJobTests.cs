@@ -233,14 +233,24 @@ public class OnlineJobTests : IDisposable
     }
 
     /// <summary>
-    /// J20: another player's server is listed by "Find Server" under the host's name, and
-    /// picking it joins the lobby as a client; both sides see both players.
+    /// J20: with no server the search lists none; then another player's server is listed by
+    /// "Find Server" under the host's name, and picking it joins the lobby as a client.
     /// </summary>
     [Fact]
     public void J20_FindServerListsPeerLobbyAndJoinsAsClient()
     {
         m_game.Run(() =>
         {
+            // No server yet: "Find Server Worldwide" lists none, and that entry goes back.
+            ToOnlineMenu();
+            m_game.Press(Keys.Down);
+            m_game.Press(Keys.Down);
+            m_game.Press(Keys.Enter);
+            LobbyList none = m_game.WaitFor<LobbyList>(120);
+            Assert.Equal("No Servers Found", ((menus.MenuContainer)Field(none, "m_menu")).GetText(0));
+            m_game.Press(Keys.Enter);
+            m_game.WaitFor<OnlineMenu>(30);
+
             StartPeer();
             PeerHosts();
             ToOnlineMenu();
