@@ -212,7 +212,8 @@ public class ModeJobTests
     /// <summary>
     /// J11: Man Crafting has no clock; End Turn sets the climber down as a statue wherever it is
     /// (no grip or line to beat, only outside the spawn zones) and hands over a fresh climber;
-    /// the player leaves through the pause menu, with nothing saved.
+    /// End Turn in a spawn zone ends the run, and its result is saved under the bare environment
+    /// key, since the mode has no name.
     /// </summary>
     [Fact]
     public void J11_ManCraftingBuildsFreelyWithoutAClock()
@@ -220,7 +221,7 @@ public class ModeJobTests
         m_game.Run(() =>
         {
             RoundOptions.IsSpaceOrStorm = 0;
-            int savedKeys = SaveManager.Scores.Count;
+            SaveManager.Scores.Remove("0");
 
             FieldScreen craft = StartSolo(7);
             Assert.Equal(GAME_MODES.TUTORIAL, Field<GAME_MODES>(craft, "m_mode"));
@@ -229,10 +230,6 @@ public class ModeJobTests
             int clock = Clock(craft).Time;
             List<PhysicsShape> statues = Field<List<PhysicsShape>>(craft, "m_statues");
             Assert.Single(statues); // the goat
-
-            // In the spawn zone, End Turn does nothing.
-            m_game.Press(SaveManager.KeysUsed[4]);
-            Assert.Single(statues);
 
             // Out in the open, high in the air and holding nothing, it sets the climber down.
             CarryClimber(craft, new Vector2(0, -300));
@@ -244,11 +241,15 @@ public class ModeJobTests
             Assert.Same(craft, ScreenStorage.PeekScreen());
             Assert.Equal(clock, Clock(craft).Time);
 
-            m_game.Press(Keys.Escape);
-            m_game.WaitFor<NewPause>(5);
-            PressAll(Keys.Down, Keys.Down, Keys.Enter);
+            // The fresh climber stands in the spawn zone: End Turn there ends the run.
+            m_game.Press(SaveManager.KeysUsed[4]);
+            m_game.WaitFor<GameOver>(5);
+            m_game.Press(SaveManager.KeysUsed[4]);
             m_game.WaitFor<TopMenu>(5);
-            Assert.Equal(savedKeys, SaveManager.Scores.Count);
+            Assert.True(SaveManager.Scores.ContainsKey("0"));
+            SaveManager.Scores.Remove("0");
+            SaveManager.ScorePosePositions.Remove("0");
+            SaveManager.ScorePoseRotations.Remove("0");
         });
     }
 
