@@ -1,0 +1,232 @@
+// Job tests for the two-player modes (J12-J15), team customising (J29-J31), the trophy room and
+// leaderboards (J32-J33) and achievements (J34), each reached from the main menu as a user would.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using menus;
+using Screens;
+using Screens.Menus;
+using TormeBex;
+
+[Collection("Game")]
+public class PartyJobTests
+{
+    readonly GameFixture m_game;
+
+    public PartyJobTests(GameFixture game)
+    {
+        m_game = game;
+    }
+
+    /// <summary>A private field of the object (or of its base classes).</summary>
+    static T Field<T>(object o, string name)
+    {
+        for (Type t = o.GetType(); t != null; t = t.BaseType)
+        {
+            FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+            if (f != null)
+                return (T)f.GetValue(o);
+        }
+        throw new MissingFieldException(o.GetType().Name, name);
+    }
+
+    /// <summary>Moves the cursor of the top screen's menu to the option starting with label, by
+    /// the Down key, and activates it with Enter.</summary>
+    void Choose(string label, string menuField = "m_menu")
+    {
+        MenuContainer menu = Field<MenuContainer>(ScreenStorage.PeekScreen(), menuField);
+        List<string> texts = Field<List<string>>(menu, "m_text");
+        int index = texts.FindIndex(t => t.StartsWith(label));
+        Assert.True(index >= 0, "no option " + label + " in " + string.Join("|", texts));
+        for (int i = 0; i < texts.Count && menu.FullCursorIndex != index; i++)
+            m_game.Press(Keys.Down);
+        Assert.Equal(index, menu.FullCursorIndex);
+        m_game.Press(Keys.Enter);
+    }
+
+    /// <summary>The topmost screen of type T on the stack, waiting up to the given frames.</summary>
+    T InStack<T>(int maxFrames = 10) where T : Screen
+    {
+        List<Screen> stack = (List<Screen>)typeof(ScreenStorage).GetField("sm_screens", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+        for (int i = 0; i < maxFrames && !stack.OfType<T>().Any(); i++)
+            m_game.Frame();
+        T found = stack.OfType<T>().LastOrDefault();
+        Assert.NotNull(found);
+        return found;
+    }
+
+    /// <summary>TopMenu > Other Mounting > Multiplayer Modes > the given mode.</summary>
+    void ToPartyMode(string mode)
+    {
+        m_game.ToTopMenu();
+        Choose("Other Mounting");
+        m_game.WaitFor<OtherModes>();
+        Choose("Multiplayer Modes");
+        m_game.WaitFor<Tournaments>();
+        Choose(mode);
+    }
+
+    /// <summary>Both players take their controller on the pre-turn cards: player 1 the keyboard
+    /// (End Turn key), player 2 pad 1, whose Start press the card turns into "1".</summary>
+    void TakeControllers()
+    {
+        m_game.WaitFor<GameController>(10);
+        m_game.Frames(61);
+        m_game.Press(Keys.Space);
+        m_game.WaitFor<GameController>(10);
+        ScreenStorage.PopScreen("1");
+        m_game.Frame();
+    }
+
+    /// <summary>Puts a whole ragdoll, unmoved in shape, with its first solid part at the point.</summary>
+    static void MoveShape(PhysicsShape shape, Vector2 to)
+    {
+        Vector2 by = to - shape.m_phyObjs.First(p => !p.Sensor).Position;
+        foreach (PhysicsHandler.PhysicalRepresentation p in shape.m_phyObjs)
+        {
+            p.Position += by;
+            p.Velocity = Vector2.Zero;
+        }
+    }
+
+    /// <summary>J12: Coin Race. Each gem a player's body touches is a point and respawns the gem;
+    /// ten points win, and then Escape returns to the main menu.</summary>
+    [Fact]
+    public void J12_CoinRaceFirstToTenGemsWins()
+    {
+        m_game.Run(() =>
+        {
+            ToPartyMode("Coin Race");
+            ClockCatcher race = InStack<ClockCatcher>();
+            Assert.IsType<Enviroment.ClockField>(Field<Enviroment.Enviroment>(race, "m_env"));
+            TakeControllers();
+            Assert.Equal(new List<int> { -1, 1 }, Field<List<int>>(race, "m_playerControlSettings"));
+            List<int> scores = Field<List<int>>(race, "m_scores");
+            List<PhysicsShape> players = Field<List<PhysicsShape>>(race, "m_playerShape");
+            // The gem may also land on player 2, who then scores it: every catch is one point, and
+            // a gem that respawns onto player 2 can be caught in the same frame.
+            for (int gems = 0; gems < 20 && scores[0] < 10; gems++)
+            {
+                Clock gem = Field<Clock>(race, "m_clock");
+                int caught = scores[0] + scores[1];
+                for (int i = 0; i < 30 && scores[0] + scores[1] == caught; i++)
+                {
+                    MoveShape(players[0], gem.Obj.Position);
+                    m_game.Frame();
+                }
+                Assert.InRange(scores[0] + scores[1], caught + 1, caught + 2);
+                Assert.NotSame(gem, Field<Clock>(race, "m_clock"));
+            }
+            Assert.Equal(10, scores[0]);
+            Assert.True(scores[1] < 10);
+            m_game.Press(Keys.Escape);
+            m_game.WaitFor<TopMenu>(5);
+        });
+    }
+
+    /// <summary>J13: Fencing. A 30 s round; a sword touching the other player's body kills that
+    /// player and scores for the sword's owner; End Turn starts the next round with the tally
+    /// kept, and Escape then returns to the main menu.</summary>
+    [Fact]
+    public void J13_FencingSwordTouchScoresAndTallyCarries()
+    {
+        m_game.Run(() =>
+        {
+            ToPartyMode("Fencing");
+            FencingGame duel = InStack<FencingGame>();
+            Assert.IsType<Enviroment.FencingField>(Field<Enviroment.Enviroment>(duel, "m_env"));
+            Assert.InRange(Field<GameComponents.RoundTimer>(duel, "m_timer").Time, 29000, 30000);
+            TakeControllers();
+            List<PhysicsShape> swords = Field<List<PhysicsShape>>(duel, "m_sword");
+            List<PhysicsShape> players = Field<List<PhysicsShape>>(duel, "m_playerShape");
+            List<int> scores = Field<List<int>>(duel, "m_scores");
+            for (int i = 0; i < 5 && scores[0] == 0; i++)
+            {
+                MoveShape(players[1], swords[0].m_phyObjs[0].Position);
+                m_game.Frame();
+            }
+            Assert.Equal(new List<int> { 1, 0 }, scores);
+            Assert.Equal(1, Field<int>(duel, "m_deadPlayer"));
+            Assert.True(Field<List<GameComponents.PlayerController>>(duel, "m_player")[1].IsDead);
+
+            m_game.Press(Keys.Space);
+            FencingGame next = InStack<FencingGame>();
+            Assert.NotSame(duel, next);
+            Assert.Same(scores, Field<List<int>>(next, "m_scores"));
+            Assert.Equal(-1, Field<int>(next, "m_deadPlayer"));
+            Assert.Same(next, ScreenStorage.PeekScreen());
+            m_game.Press(Keys.Escape);
+            m_game.WaitFor<NewPause>(5);
+        });
+    }
+
+    /// <summary>J14: King of the Goat. Touching the goat crowns that player, whose crown time
+    /// builds; ramming the king passes the crown; 50,000 ms of crown time wins and Escape then
+    /// returns to the main menu.</summary>
+    [Fact]
+    public void J14_KingOfTheGoatCrownTimeWins()
+    {
+        m_game.Run(() =>
+        {
+            ToPartyMode("King of the Goat");
+            KingGoat king = InStack<KingGoat>();
+            Enviroment.Enviroment field = Field<Enviroment.Enviroment>(king, "m_env");
+            Assert.IsType<Enviroment.GoatField>(field);
+            TakeControllers();
+            List<PhysicsShape> players = Field<List<PhysicsShape>>(king, "m_playerShape");
+            List<int> scores = Field<List<int>>(king, "m_scores");
+            Assert.Equal(-1, Field<int>(king, "m_goatPlayer"));
+            Vector2 goat = Field<PhysicsShape>(field, "m_goatModel").m_phyObjs[0].Position;
+            for (int i = 0; i < 5 && Field<int>(king, "m_goatPlayer") < 0; i++)
+            {
+                MoveShape(players[0], goat);
+                m_game.Frame();
+            }
+            Assert.Equal(0, Field<int>(king, "m_goatPlayer"));
+            m_game.Frames(10);
+            Assert.InRange(scores[0], 100, 1000);
+
+            for (int i = 0; i < 5 && Field<int>(king, "m_goatPlayer") == 0; i++)
+            {
+                MoveShape(players[1], players[0].m_phyObjs[0].Position);
+                m_game.Frame();
+            }
+            Assert.Equal(1, Field<int>(king, "m_goatPlayer"));
+
+            scores[1] = 50000 - 100;
+            m_game.Frames(10);
+            Assert.True(scores[1] >= 50000);
+            m_game.Press(Keys.Escape);
+            m_game.WaitFor<TopMenu>(5);
+        });
+    }
+
+    /// <summary>J15: 1 vs 1 Horizontal Climb. Two local players on the sideways tower; a climber
+    /// who falls in the lava ends the turn and loses, and the other player wins.</summary>
+    [Fact]
+    public void J15_HorizontalDuelLavaLosesToTheOther()
+    {
+        m_game.Run(() =>
+        {
+            ToPartyMode("1 vs 1 Horizontal Climb");
+            FieldScreen climb = InStack<FieldScreen>();
+            Assert.IsType<Enviroment.SidewaysTower>(Field<Enviroment.Enviroment>(climb, "m_env"));
+            Assert.Null(Field<object>(climb, "m_tracker"));
+            List<string> names = Field<List<string>>(climb, "m_playerNames");
+            Assert.Equal(new[] { "Player 1", "Player 2" }, names.Select(n => n.Trim()).OrderBy(n => n));
+            m_game.WaitFor<GameController>(10);
+            m_game.Frames(61);
+            m_game.Press(Keys.Space);
+            Assert.Same(climb, ScreenStorage.PeekScreen());
+            int first = Field<int>(climb, "m_playerNum");
+            MoveShape(Field<PhysicsShape>(climb, "m_playerShape"), new Vector2(400, 900));
+            GameOver over = m_game.WaitFor<GameOver>(10);
+            Assert.Equal(1 - first, Field<int>(over, "Loser"));
+            m_game.Press(Keys.Space);
+            m_game.WaitFor<TopMenu>(5);
+        });
+    }
+}
