@@ -58,15 +58,15 @@ namespace Screens
                 // skipped.
                 if (Thingies[i].ToLowerInvariant().Contains(".png"))
                 {
-                    string uh = Thingies[i].Substring(Thingies[i].IndexOf("\\") + 1);
+                    string uh = System.IO.Path.GetFileName(Thingies[i]);
                     if (uh.Length <= 30)
-                        m_menu.AddOption(Thingies[i].Substring(Thingies[i].IndexOf("\\") + 1), SelectSolo, SelectOutfit, new List<string>());
+                        m_menu.AddOption(System.IO.Path.GetFileName(Thingies[i]), SelectSolo, SelectOutfit, new List<string>());
                 }
                 else if (Thingies[i].ToLowerInvariant().Contains(".gif"))
                 {
-                    string uh = Thingies[i].Substring(Thingies[i].IndexOf("\\") + 1);
+                    string uh = System.IO.Path.GetFileName(Thingies[i]);
                     if (uh.Length <= 30)
-                        m_menu.AddOption(Thingies[i].Substring(Thingies[i].IndexOf("\\") + 1), SelectSolo, SelectOutfit, new List<string>());
+                        m_menu.AddOption(System.IO.Path.GetFileName(Thingies[i]), SelectSolo, SelectOutfit, new List<string>());
                 }
 			}
 			// "Back" is always the last option, so MaxIndex is never below zero even when the
@@ -82,9 +82,9 @@ namespace Screens
 			// The menu text is the name after the folder, so the folder prefix is added back here
 			// to rebuild the path.
 			if(m_type == 0)
-				m_outfit.CustomFace = "custom_heads\\" + m_menu.GetText();
+				m_outfit.CustomFace = "custom_heads/" + m_menu.GetText();
 			else if (m_type == 2)
-				m_outfit.CustomBody = "custom_bodies\\" + m_menu.GetText();
+				m_outfit.CustomBody = "custom_bodies/" + m_menu.GetText();
 			ScreenStorage.PopScreen("");
 		}
 
