@@ -83,7 +83,7 @@ namespace Screens.Menus
 				// DefaultTeam and DefaultTeam2 are indices into Outfits: a default pointing at the
 				// deleted team becomes -1, and one past it shifts down by one. For example,
 				// deleting index 1 while the default is 3 makes the default 2.
-				if (m_menu.Cursor == SaveManager.DefaultTeam) SaveManager.DefaultTeam = -1;
+				if (m_menu.FullCursorIndex == SaveManager.DefaultTeam) SaveManager.DefaultTeam = -1;
 				else if (m_menu.FullCursorIndex < SaveManager.DefaultTeam) SaveManager.DefaultTeam--;
 				if (m_menu.FullCursorIndex == SaveManager.DefaultTeam2) SaveManager.DefaultTeam2 = -1;
 				else if (m_menu.FullCursorIndex < SaveManager.DefaultTeam2) SaveManager.DefaultTeam2--;
