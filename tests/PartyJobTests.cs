@@ -229,4 +229,173 @@ public class PartyJobTests
             m_game.WaitFor<TopMenu>(5);
         });
     }
+
+    /// <summary>Runs the test body with the saved teams set to the given ones (none if null),
+    /// and puts the teams and default teams back, saved, afterwards.</summary>
+    void WithTeams(List<List<OutfitDefinition>> teams, List<string> names, int defaultTeam, Action body)
+    {
+        var outfits = SaveManager.Outfits;
+        var teamNames = SaveManager.OutfitTeamNames;
+        int default1 = SaveManager.DefaultTeam, default2 = SaveManager.DefaultTeam2;
+        bool sfw = SaveManager.SafeForWork;
+        SaveManager.Outfits = teams ?? new List<List<OutfitDefinition>>();
+        SaveManager.OutfitTeamNames = names ?? new List<string>();
+        SaveManager.DefaultTeam = defaultTeam;
+        SaveManager.DefaultTeam2 = -1;
+        SaveManager.SafeForWork = false;
+        try
+        {
+            m_game.Run(body);
+        }
+        finally
+        {
+            m_game.Run(() =>
+            {
+                while (ScreenStorage.ScreenCount() > 0)
+                    ScreenStorage.PopScreen("");
+                SaveManager.Outfits = outfits;
+                SaveManager.OutfitTeamNames = teamNames;
+                SaveManager.DefaultTeam = default1;
+                SaveManager.DefaultTeam2 = default2;
+                SaveManager.SafeForWork = sfw;
+                SaveManager.Save();
+            });
+        }
+    }
+
+    /// <summary>Picks the grid entry index steps to the right in a ClothingSelector.</summary>
+    void PickClothing(string option, int steps)
+    {
+        Choose(option);
+        m_game.WaitFor<ClothingSelector>(5);
+        for (int i = 0; i < steps; i++)
+            m_game.Press(Keys.Right);
+        m_game.Press(Keys.Enter);
+        m_game.WaitFor<CustomizeMenu>(5);
+    }
+
+    /// <summary>J29: Customize Team. Face, hat, body and paint are picked on the clothing grids
+    /// for the first climber, a second climber is added with A, and all of it is in the save
+    /// file.</summary>
+    [Fact]
+    public void J29_DressClimberOutfitIsSaved()
+    {
+        var team = new List<OutfitDefinition> { new OutfitDefinition(false) };
+        WithTeams(new List<List<OutfitDefinition>> { team }, new List<string> { "DRESS" }, 0, () =>
+        {
+            m_game.ToTopMenu();
+            Choose("Customize Team");
+            m_game.WaitFor<CustomizeMenu>(5);
+            PickClothing("Change Face", 3);
+            PickClothing("Change Hat", 4);
+            PickClothing("Change Body", 2);
+            PickClothing("Body Paint", 5);
+            m_game.Press(Keys.A);
+            Assert.Equal(2, team.Count);
+            Choose("Back");
+            m_game.WaitFor<TopMenu>(5);
+
+            SaveManager.Load();
+            OutfitDefinition saved = SaveManager.Outfits[0][0];
+            Assert.Equal(SaveManager.UnlockedFaces[3], saved.Face);
+            Assert.Equal(SaveManager.UnlockedHats[4], saved.Hat);
+            Assert.Equal(SaveManager.UnlockedBodies[2], saved.Body);
+            Assert.Equal(SaveManager.UnlockedSkinTones[5], saved.SkinTone);
+            Assert.Equal(2, SaveManager.Outfits[0].Count);
+        });
+    }
+
+    /// <summary>J30: Import Head / Import Body list the pictures in custom_heads/ and
+    /// custom_bodies/ (the initial letter jumps to a file); the picked path is stored in the outfit
+    /// and saved, and the picture is loaded onto the preview climber.</summary>
+    [Fact]
+    public void J30_ImportHeadAndBodyPictures()
+    {
+        string head = System.IO.Path.Combine("custom_heads", "zhead.png");
+        string body = System.IO.Path.Combine("custom_bodies", "zbody.png");
+        var team = new List<OutfitDefinition> { new OutfitDefinition(false) };
+        WithTeams(new List<List<OutfitDefinition>> { team }, new List<string> { "IMPORT" }, 0, () =>
+        {
+            foreach (string file in new[] { head, body })
+            {
+                using (var tex = new Microsoft.Xna.Framework.Graphics.Texture2D(m_game.Device, 8, 8))
+                using (var stream = System.IO.File.Create(file))
+                    tex.SaveAsPng(stream, 8, 8);
+            }
+            try
+            {
+                m_game.ToTopMenu();
+                Choose("Customize Team");
+                m_game.WaitFor<CustomizeMenu>(5);
+                foreach (string option in new[] { "Import Head", "Import Body" })
+                {
+                    Choose(option);
+                    ImportSelector picker = m_game.WaitFor<ImportSelector>(5);
+                    MenuContainer list = Field<MenuContainer>(picker, "m_menu");
+                    m_game.Press(Keys.Z);
+                    Assert.StartsWith("z", list.GetText());
+                    m_game.Press(Keys.Enter);
+                    m_game.WaitFor<CustomizeMenu>(5);
+                }
+                Assert.True(System.IO.File.Exists(team[0].CustomFace), team[0].CustomFace);
+                Assert.True(System.IO.File.Exists(team[0].CustomBody), team[0].CustomBody);
+                Assert.True(Renderer.TextureContainer.HasPage("custom_" + team[0].CustomFace));
+                Assert.True(Renderer.TextureContainer.HasPage("custom_" + team[0].CustomBody));
+
+                SaveManager.Load();
+                Assert.Equal(team[0].CustomFace, SaveManager.Outfits[0][0].CustomFace);
+                Assert.Equal(team[0].CustomBody, SaveManager.Outfits[0][0].CustomBody);
+            }
+            finally
+            {
+                System.IO.File.Delete(head);
+                System.IO.File.Delete(body);
+            }
+        });
+    }
+
+    /// <summary>Types a team name on the RenameTeam screen and confirms it.</summary>
+    void NameTeam(string name)
+    {
+        m_game.WaitFor<RenameTeam>(5);
+        foreach (char c in name)
+            m_game.Press(Keys.A + (c - 'A'));
+        m_game.Press(Keys.Enter);
+        m_game.WaitFor<CustomizeMenu>(5);
+    }
+
+    /// <summary>J31: teams. With no team saved, Customize Team makes one and asks its name; Add
+    /// Team makes and names another; Delete in Change Team removes one; Back offers to make the
+    /// edited team the default. All of it is in the save file.</summary>
+    [Fact]
+    public void J31_AddRenameDeleteTeamsAndSetDefault()
+    {
+        WithTeams(null, null, -1, () =>
+        {
+            m_game.ToTopMenu();
+            Choose("Customize Team");
+            NameTeam("REDS");
+            Assert.Equal(new[] { "REDS" }, SaveManager.OutfitTeamNames);
+            Choose("Change Team");
+            m_game.WaitFor<SelectTeam>(5);
+            Choose("Add Team");
+            NameTeam("BLUE");
+            Assert.Equal(new[] { "REDS", "BLUE" }, SaveManager.OutfitTeamNames);
+            Choose("Change Team");
+            m_game.WaitFor<SelectTeam>(5);
+            m_game.Press(Keys.Delete);
+            m_game.WaitFor<SelectTeam>(5);
+            Assert.Equal(new[] { "BLUE" }, SaveManager.OutfitTeamNames);
+            Choose("Load team BLUE");
+            m_game.WaitFor<CustomizeMenu>(5);
+            Choose("Back");
+            m_game.WaitFor<ConfirmDefaultTeam>(5);
+            Choose("Yes");
+            m_game.WaitFor<TopMenu>(5);
+
+            SaveManager.Load();
+            Assert.Equal(new[] { "BLUE" }, SaveManager.OutfitTeamNames);
+            Assert.Equal(0, SaveManager.DefaultTeam);
+        });
+    }
 }
