@@ -398,4 +398,205 @@ public class PartyJobTests
             Assert.Equal(0, SaveManager.DefaultTeam);
         });
     }
+
+    /// <summary>Runs the body (on the game thread) with the Steam stand-in started afresh on a
+    /// folder of its own, and puts Steam back as it was afterwards.</summary>
+    void WithSteam(Action body)
+    {
+        string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "partyjobs-" + Guid.NewGuid().ToString("N"));
+        string[] vars = { "STEAMSTUB_DIR", "STEAMSTUB_ID", "STEAMSTUB_NAME" };
+        string[] old = vars.Select(Environment.GetEnvironmentVariable).ToArray();
+        string[] mine = { dir, "4343", "Partier" };
+        bool wasConnected = Steam.Manager.IsConnectedSteam;
+        m_game.Run(() =>
+        {
+            Steam.Manager.ShutDown();
+            for (int i = 0; i < vars.Length; i++)
+                Environment.SetEnvironmentVariable(vars[i], mine[i]);
+            Steam.Manager.Init();
+            Assert.True(Steam.Manager.IsConnectedSteam);
+        });
+        try
+        {
+            m_game.Run(body);
+        }
+        finally
+        {
+            m_game.Run(() =>
+            {
+                while (ScreenStorage.ScreenCount() > 0)
+                    ScreenStorage.PopScreen("");
+                Steam.Manager.ShutDown();
+                for (int i = 0; i < vars.Length; i++)
+                    Environment.SetEnvironmentVariable(vars[i], old[i]);
+                if (wasConnected)
+                    Steam.Manager.Init();
+            });
+            try { System.IO.Directory.Delete(dir, true); } catch (System.IO.IOException) { }
+        }
+    }
+
+    /// <summary>Runs the body (already on the game thread) with no saved scores, and puts the
+    /// scores back, saved, after.</summary>
+    void WithScores(Action body)
+    {
+        var scores = SaveManager.Scores;
+        var positions = SaveManager.ScorePosePositions;
+        var rotations = SaveManager.ScorePoseRotations;
+        SaveManager.Scores = new Dictionary<string, List<float>>();
+        SaveManager.ScorePosePositions = new Dictionary<string, List<List<Vector2>>>();
+        SaveManager.ScorePoseRotations = new Dictionary<string, List<List<float>>>();
+        try
+        {
+            body();
+        }
+        finally
+        {
+            SaveManager.Scores = scores;
+            SaveManager.ScorePosePositions = positions;
+            SaveManager.ScorePoseRotations = rotations;
+            SaveManager.Save();
+        }
+    }
+
+    /// <summary>Saves a score as a finished round does, with the pose of a fresh climber.</summary>
+    static void AddScore(string mode, int score, int environment)
+    {
+        PhysicsShape pose = new PhysicsShape(PhysicsShapeDefinition.Generate(1), false);
+        SaveManager.AddScore(mode, score, pose.m_phyObjs.Select(p => p.Rotation).ToList(),
+            pose.m_phyObjs.Select(p => p.Position).ToList(), environment);
+    }
+
+    /// <summary>The mouse over a world point while the camera is at the origin, zoom 1.</summary>
+    MouseState MouseAt(Vector2 world, bool down)
+    {
+        Vector2 dim = Renderer.SceneRenderer.GetScreenDim();
+        var pp = m_game.Device.PresentationParameters;
+        Vector2 pixel = (world + dim / 2) * new Vector2(pp.BackBufferWidth, pp.BackBufferHeight) / dim;
+        return new MouseState((int)pixel.X, (int)pixel.Y, 0, down ? ButtonState.Pressed : ButtonState.Released,
+            ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released);
+    }
+
+    /// <summary>J32: the trophy room (Leaderboards) says there are no scores when none is saved;
+    /// Esc opens the pause, whose Restart rebuilds the room with a statue per saved score of the
+    /// current environment only.</summary>
+    [Fact]
+    public void J32_TrophyRoomShowsStatuesOfThisEnvironment()
+    {
+        int env = GameComponents.RoundOptions.IsSpaceOrStorm;
+        WithSteam(() => WithScores(() =>
+        {
+            GameComponents.RoundOptions.IsSpaceOrStorm = 0;
+            try
+            {
+                m_game.ToTopMenu();
+                Choose("Leaderboards");
+                TrophyRoom room = m_game.WaitFor<TrophyRoom>(5);
+                Assert.Empty(Field<List<PhysicsShape>>(room, "m_statues"));
+                m_game.Press(Keys.Escape);
+                m_game.WaitFor<NewPause>(5);
+
+                AddScore("Basic Climb", 42, 0);
+                AddScore("Coin Collect", 7, 1);
+                m_game.Press(Keys.Down);
+                m_game.Press(Keys.Enter);
+                room = m_game.WaitFor<TrophyRoom>(5);
+                Assert.Single(Field<List<PhysicsShape>>(room, "m_statues"));
+                Assert.Equal(new[] { "Basic Climb", " 42" }, Field<List<string>>(room, "m_text"));
+                m_game.Press(Keys.Escape);
+                m_game.WaitFor<NewPause>(5);
+            }
+            finally
+            {
+                GameComponents.RoundOptions.IsSpaceOrStorm = env;
+            }
+        }));
+    }
+
+    /// <summary>J33: by a statue in the trophy room, End Turn opens that mode's leaderboard from
+    /// Steam, around the user; Next 20 past the end falls back to the top players; Esc goes back
+    /// to the room.</summary>
+    [Fact]
+    public void J33_StatueOpensItsSteamLeaderboard()
+    {
+        int env = GameComponents.RoundOptions.IsSpaceOrStorm;
+        WithSteam(() => WithScores(() =>
+        {
+            GameComponents.RoundOptions.IsSpaceOrStorm = 0;
+            try
+            {
+                AddScore("Basic Climb", 42, 0);
+                m_game.ToTopMenu();
+                Choose("Leaderboards");
+                TrophyRoom room = m_game.WaitFor<TrophyRoom>(5);
+                PhysicsShape climber = Field<List<PhysicsShape>>(room, "m_playerShape")[0];
+                MoveShape(climber, new Vector2(Field<List<Vector2>>(room, "m_basePositions")[0].X, 200));
+                m_game.Frame();
+                m_game.Press(Keys.Space);
+                Leaderboard board = m_game.WaitFor<Leaderboard>(5);
+                Assert.Equal("0Basic Climb", Field<string>(board, "m_board"));
+                List<string> rows = Field<List<string>>(board, "m_text");
+                for (int i = 0; i < 120 && rows.Count == 0; i++)
+                    m_game.Frame();
+                Assert.Equal(new[] { "1 - Partier - 42" }, rows);
+
+                m_game.Frame(MouseAt(new Vector2(-380, 300), false));
+                m_game.Frame(MouseAt(new Vector2(-380, 300), true));
+                m_game.Frame(MouseAt(new Vector2(-380, 300), false));
+                board = m_game.WaitFor<Leaderboard>(1);
+                Assert.Equal(20, Field<int>(board, "m_offset"));
+                for (int i = 0; i < 120 && Field<Steamworks.ELeaderboardDataRequest>(ScreenStorage.PeekScreen(), "m_leaderType") != Steamworks.ELeaderboardDataRequest.k_ELeaderboardDataRequestGlobal; i++)
+                    m_game.Frame();
+                board = m_game.WaitFor<Leaderboard>(1);
+                Assert.Equal(Steamworks.ELeaderboardDataRequest.k_ELeaderboardDataRequestGlobal, Field<Steamworks.ELeaderboardDataRequest>(board, "m_leaderType"));
+                rows = Field<List<string>>(board, "m_text");
+                for (int i = 0; i < 120 && rows.Count == 0; i++)
+                    m_game.Frame();
+                Assert.Equal(new[] { "1 - Partier - 42" }, rows);
+                m_game.Press(Keys.Escape);
+                Assert.Same(room, m_game.WaitFor<TrophyRoom>(5));
+            }
+            finally
+            {
+                GameComponents.RoundOptions.IsSpaceOrStorm = env;
+            }
+        }));
+    }
+
+    /// <summary>J34: achievements in a solo round. In Man Crafting, a climber locked in at least
+    /// 40 ft from every other statue (the goat and one climber) earns AllAlone, which the Steam
+    /// stand-in stores; the first lock-in, with only two statues, earns nothing.</summary>
+    [Fact]
+    public void J34_LoneClimberEarnsAllAlone()
+    {
+        WithSteam(() =>
+        {
+            m_game.ToTopMenu();
+            Choose("Other Mounting");
+            m_game.WaitFor<OtherModes>();
+            Choose("Single Player Modes");
+            m_game.WaitFor<SinglePlayerModes>();
+            Choose("Man Crafting");
+            FieldScreen field = InStack<FieldScreen>();
+            Assert.NotNull(Field<object>(field, "m_tracker"));
+            m_game.WaitFor<GameController>(5);
+            m_game.Frames(61);
+            m_game.Press(Keys.Space);
+            Assert.Same(field, ScreenStorage.PeekScreen());
+            List<PhysicsShape> statues = Field<List<PhysicsShape>>(field, "m_statues");
+            foreach (float height in new[] { -1500f, -3500f })
+            {
+                int count = statues.Count;
+                MoveShape(Field<PhysicsShape>(field, "m_playerShape"), new Vector2(0, height));
+                m_game.Frame();
+                m_game.Press(Keys.Space);
+                Assert.Equal(count + 1, statues.Count);
+                bool achieved;
+                Steamworks.SteamUserStats.GetAchievement("AllAlone", out achieved);
+                Assert.Equal(statues.Count >= 3, achieved);
+            }
+            string stats = System.IO.Path.Combine(Environment.GetEnvironmentVariable("STEAMSTUB_DIR"), "stats");
+            Assert.Contains("AllAlone", string.Concat(System.IO.Directory.GetFiles(stats, "achievements-*.json").Select(System.IO.File.ReadAllText)));
+        });
+    }
 }
