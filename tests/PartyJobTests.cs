@@ -399,6 +399,31 @@ public class PartyJobTests
         });
     }
 
+    /// <summary>J31 rule: deleting the default team from a scrolled team list (more teams than
+    /// the seven rows shown) clears the default rather than leaving it past the end.</summary>
+    [Fact]
+    public void J31_DeletingTheDefaultTeamInAScrolledListClearsIt()
+    {
+        var teams = Enumerable.Range(0, 9).Select(i => new List<OutfitDefinition> { new OutfitDefinition(false) }).ToList();
+        var names = Enumerable.Range(0, 9).Select(i => "T" + i).ToList();
+        WithTeams(teams, names, 8, () =>
+        {
+            m_game.ToTopMenu();
+            Choose("Customize Team");
+            m_game.WaitFor<CustomizeMenu>(5);
+            Choose("Change Team");
+            SelectTeam select = m_game.WaitFor<SelectTeam>(5);
+            MenuContainer menu = Field<MenuContainer>(select, "m_menu");
+            for (int i = 0; i < 8; i++)
+                m_game.Press(Keys.Down);
+            Assert.Equal("Load team T8", menu.GetText());
+            m_game.Press(Keys.Delete);
+            m_game.WaitFor<SelectTeam>(5);
+            Assert.Equal(8, SaveManager.Outfits.Count);
+            Assert.Equal(-1, SaveManager.DefaultTeam);
+        });
+    }
+
     /// <summary>Runs the body (on the game thread) with the Steam stand-in started afresh on a
     /// folder of its own, and puts Steam back as it was afterwards.</summary>
     void WithSteam(Action body)
