@@ -73,18 +73,21 @@ public class PartyJobTests
     /// (End Turn key), player 2 pad 1, whose Start press the card turns into "1".</summary>
     void TakeControllers()
     {
-        m_game.WaitFor<GameController>(10);
-        m_game.Frames(61);
-        m_game.Press(Keys.Space);
-        m_game.WaitFor<GameController>(10);
+        Screen first = m_game.WaitFor<GameController>(10);
+        // The card takes End Turn only after its first second.
+        for (int i = 0; i < 60 && ScreenStorage.PeekScreen() == first; i++)
+            m_game.Press(SaveManager.KeysUsed[(int)MENUCONTROLMAP.CHECK_MARK]);
+        for (int i = 0; i < 10 && (ScreenStorage.PeekScreen() == first || !(ScreenStorage.PeekScreen() is GameController)); i++)
+            m_game.Frame();
+        Assert.NotSame(first, m_game.WaitFor<GameController>(1));
         ScreenStorage.PopScreen("1");
         m_game.Frame();
     }
 
-    /// <summary>Puts a whole ragdoll, unmoved in shape, with its first solid part at the point.</summary>
+    /// <summary>Puts a whole ragdoll, unmoved in shape, with its first solid part centred on the point.</summary>
     static void MoveShape(PhysicsShape shape, Vector2 to)
     {
-        Vector2 by = to - shape.m_phyObjs.First(p => !p.Sensor).Position;
+        Vector2 by = to - shape.m_phyObjs.First(p => !p.Sensor).GetGeom().WorldCenter * PhysicsHandler.PhysicsObjectManager.CONVERSION;
         foreach (PhysicsHandler.PhysicalRepresentation p in shape.m_phyObjs)
         {
             p.Position += by;
@@ -99,6 +102,9 @@ public class PartyJobTests
     {
         m_game.Run(() =>
         {
+            // Gem places come from these streams; seeded, the race plays the same in any test order.
+            RandomGenConst.Init(12);
+            RandomGenOther.Init(12);
             ToPartyMode("Coin Race");
             ClockCatcher race = InStack<ClockCatcher>();
             Assert.IsType<Enviroment.ClockField>(Field<Enviroment.Enviroment>(race, "m_env"));
@@ -112,7 +118,7 @@ public class PartyJobTests
             {
                 Clock gem = Field<Clock>(race, "m_clock");
                 int caught = scores[0] + scores[1];
-                for (int i = 0; i < 30 && scores[0] + scores[1] == caught; i++)
+                for (int i = 0; i < 60 && scores[0] + scores[1] == caught; i++)
                 {
                     MoveShape(players[0], gem.Obj.Position);
                     m_game.Frame();

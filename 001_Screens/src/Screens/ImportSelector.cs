@@ -54,7 +54,7 @@ namespace Screens
 			for (int i = 0; i < Thingies.Length; i++)
 			{
                 // Contains rather than EndsWith, so any name with ".png" or ".gif" anywhere in it
-                // is listed. Names longer than 30 characters after the first backslash are
+                // is listed. File names longer than 30 characters are
                 // skipped.
                 if (Thingies[i].ToLowerInvariant().Contains(".png"))
                 {
