@@ -5,6 +5,7 @@ using GameComponents;
 using Microsoft.Xna.Framework.Input;
 using Screens;
 using Screens.Menus;
+using static GameFixture;
 
 /// <summary>
 /// The climbing jobs through the game's own menus: the solo Basic Climb (J04), the local 1 vs 1
@@ -20,11 +21,6 @@ public class ClimbJobTests
     public ClimbJobTests(GameFixture game)
     {
         m_game = game;
-    }
-
-    static T Get<T>(object o, string name)
-    {
-        return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
     }
 
     static MouseState Cursor(int x, int y)
@@ -61,9 +57,9 @@ public class ClimbJobTests
     void CrawlOutOfSpawn(FieldScreen f)
     {
         Keys[] limbs = { Keys.D, Keys.S, Keys.A, Keys.W };
-        for (int i = 0; i < 900 && (i < 60 || Get<bool>(f, "m_inBadArea")); i++)
+        for (int i = 0; i < 900 && (i < 60 || Field<bool>(f, "m_inBadArea")); i++)
             m_game.Frame(Cursor(1200, 400), i % 50 < 40 ? new[] { limbs[(i / 50) % 4] } : new Keys[0]);
-        Assert.False(Get<bool>(f, "m_inBadArea"));
+        Assert.False(Field<bool>(f, "m_inBadArea"));
     }
 
     static void ForgetScores(string key)
@@ -85,7 +81,7 @@ public class ClimbJobTests
             ForgetScores("0Basic Climb");
             StartClimb(0);
             FieldScreen field = TakeCard();
-            IList statues = Get<IList>(field, "m_statues");
+            IList statues = Field<IList>(field, "m_statues");
             Assert.Single(statues); // the goat
 
             CrawlOutOfSpawn(field);
@@ -96,12 +92,12 @@ public class ClimbJobTests
             m_game.Frames(5);
             m_game.Press(Keys.Space);
             GameOver over = m_game.WaitFor<GameOver>(2);
-            Assert.Single(Get<List<string>>(over, "m_playerNames"));
+            Assert.Single(Field<List<string>>(over, "m_playerNames"));
             Assert.False(SaveManager.Scores.ContainsKey("0Basic Climb")); // saved on confirm only
 
             m_game.Press(Keys.Space);
             m_game.WaitFor<TopMenu>(2);
-            Assert.Equal(new List<float> { Get<int>(over, "m_shownHeight") }, SaveManager.Scores["0Basic Climb"]);
+            Assert.Equal(new List<float> { Field<int>(over, "m_shownHeight") }, SaveManager.Scores["0Basic Climb"]);
             Assert.NotEmpty(SaveManager.ScorePosePositions["0Basic Climb"][0]);
             Assert.True(System.IO.File.Exists("MountSave.sav"));
         });
@@ -120,19 +116,19 @@ public class ClimbJobTests
         {
             ForgetScores("0Basic Climb");
             GameController card = StartClimb(1);
-            string first = Get<TournamentName>(card, "m_name").GetFullName();
+            string first = Field<TournamentName>(card, "m_name").GetFullName();
             m_game.Press(Keys.Space);
             Assert.Same(card, ScreenStorage.PeekScreen());
 
             FieldScreen field = TakeCard();
-            Assert.Equal(new List<int> { -1, -2 }, Get<List<int>>(field, "m_playerControls"));
+            Assert.Equal(new List<int> { -1, -2 }, Field<List<int>>(field, "m_playerControls"));
 
             // Stands for the turn's minute running out, which the test can't wait for.
-            Get<RoundTimer>(field, "m_timer").Time = 0;
+            Field<RoundTimer>(field, "m_timer").Time = 0;
             GameOver over = m_game.WaitFor<GameOver>(2);
-            List<string> names = Get<List<string>>(over, "m_playerNames");
+            List<string> names = Field<List<string>>(over, "m_playerNames");
             Assert.Equal(2, names.Count);
-            Assert.NotEqual(first, names[Get<int>(over, "Loser")]);
+            Assert.NotEqual(first, names[Field<int>(over, "Loser")]);
             Assert.Contains(first, names);
 
             m_game.Press(Keys.Escape);

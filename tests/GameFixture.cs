@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 using Microsoft.Xna.Framework;
@@ -98,6 +100,28 @@ public sealed class GameFixture : IDisposable
             ScreenStorage.PopScreen();
         Frames(2);
         return (Screens.Menus.TopMenu)ScreenStorage.PeekScreen();
+    }
+
+    /// <summary>
+    /// A private field of a game object, declared on its class or a base class.
+    /// </summary>
+    public static T Field<T>(object o, string name)
+    {
+        for (Type t = o.GetType(); t != null; t = t.BaseType)
+        {
+            FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+            if (f != null)
+                return (T)f.GetValue(o);
+        }
+        throw new MissingFieldException(o.GetType().Name, name);
+    }
+
+    /// <summary>
+    /// The screens on the stack, bottom first.
+    /// </summary>
+    public static List<Screen> Stack()
+    {
+        return (List<Screen>)typeof(ScreenStorage).GetField("sm_screens", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
     }
 
     public void Run(Action action)

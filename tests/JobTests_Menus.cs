@@ -8,6 +8,7 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Screens.Menus;
 using TormeBex;
+using static GameFixture;
 
 /// <summary>
 /// Jobs of the main menu, the options and the save file, done through Game1 by keyboard. Each
@@ -48,7 +49,7 @@ public class MenuJobTests
     static menus.MenuContainer Menu()
     {
         object screen = ScreenStorage.PeekScreen();
-        return (menus.MenuContainer)screen.GetType().GetField("m_menu", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(screen);
+        return Field<menus.MenuContainer>(screen, "m_menu");
     }
 
     static List<string> Options()
@@ -136,7 +137,7 @@ public class MenuJobTests
                 if (SoundManager.FailedSound)
                     expected.Add(typeof(SoundError));
                 expected.Add(typeof(SaveFileError));
-                List<Screen> stack = (List<Screen>)typeof(ScreenStorage).GetField("sm_screens", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+                List<Screen> stack = Stack();
                 Assert.Equal(expected, stack.Select(screen => screen.GetType()));
 
                 // The logo closes by itself after 2 s, as the notices above it do.

@@ -10,6 +10,7 @@ using Renderer;
 using Screens;
 using Screens.Menus;
 using TormeBex;
+using static GameFixture;
 
 /// <summary>
 /// The round jobs as a user reaches them from the main menu: the Custom Climb party setup and
@@ -26,11 +27,6 @@ public class ModeJobTests
     public ModeJobTests(GameFixture game)
     {
         m_game = game;
-    }
-
-    static T Field<T>(object o, string name)
-    {
-        return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(o);
     }
 
     /// <summary>Every string a screen queues for drawing in one Draw.</summary>
@@ -299,7 +295,7 @@ public class ModeJobTests
                 PressAll(Keys.Down, Keys.Enter); // Begin Match
 
                 m_game.WaitFor<GameController>(5);
-                FieldScreen field = (FieldScreen)typeof(GameController).GetField("m_field", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ScreenStorage.PeekScreen());
+                FieldScreen field = Field<FieldScreen>(ScreenStorage.PeekScreen(), "m_field");
                 Assert.Equal(GAME_MODES.HORIZ_BASIC_MIN, Field<GAME_MODES>(field, "m_mode"));
                 Assert.IsType<Enviroment.SidewaysTower>(Field<object>(field, "m_env"));
                 RoundOptions options = Field<RoundOptions>(field, "m_roundOptions");
@@ -367,7 +363,7 @@ public class ModeJobTests
                 PressAll(Keys.Down, Keys.Enter); // Begin Match
 
                 m_game.WaitFor<GameController>(5);
-                FieldScreen field = (FieldScreen)typeof(GameController).GetField("m_field", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ScreenStorage.PeekScreen());
+                FieldScreen field = Field<FieldScreen>(ScreenStorage.PeekScreen(), "m_field");
                 Assert.Equal(GAME_MODES.BASIC_MIN, Field<GAME_MODES>(field, "m_mode"));
                 List<TournamentName> names = Field<List<TournamentName>>(field, "m_tourneyNames");
                 List<List<OutfitDefinition>> outfits = Field<List<List<OutfitDefinition>>>(field, "m_outfits");

@@ -15,6 +15,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Screens.Menus;
 using Steamworks;
+using static GameFixture;
 
 [Collection("Game")]
 public class OnlineJobTests : IDisposable
@@ -169,24 +170,19 @@ public class OnlineJobTests : IDisposable
         WaitPeer("screen LobbyScreen");
     }
 
-    static object Field(object o, string name)
-    {
-        return o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
-    }
-
     static List<string> Players(LobbyScreen lobby)
     {
-        return (List<string>)Field(lobby, "m_playerNames");
+        return (List<string>)Field<object>(lobby, "m_playerNames");
     }
 
     static List<string> Chat(LobbyScreen lobby)
     {
-        return (List<string>)Field(Field(Field(lobby, "m_lobbyMenu"), "m_chatMenu"), "m_chatList");
+        return (List<string>)Field<object>(Field<object>(Field<object>(lobby, "m_lobbyMenu"), "m_chatMenu"), "m_chatList");
     }
 
     static ulong LobbyId(LobbyScreen lobby)
     {
-        return (ulong)Field(lobby, "m_lobbyID");
+        return (ulong)Field<object>(lobby, "m_lobbyID");
     }
 
     /// <summary>
@@ -207,7 +203,7 @@ public class OnlineJobTests : IDisposable
             m_game.Press(Keys.Down);
             m_game.Press(Keys.Enter);               // Create Server
             LobbyScreen lobby = m_game.WaitFor<LobbyScreen>(120);
-            Assert.True((bool)Field(lobby, "m_host"));
+            Assert.True((bool)Field<object>(lobby, "m_host"));
             CSteamID id = new CSteamID(LobbyId(lobby));
             Assert.Equal(SteamUser.GetSteamID(), SteamMatchmaking.GetLobbyOwner(id));
             Dictionary<string, string> data = new Dictionary<string, string>();
@@ -247,7 +243,7 @@ public class OnlineJobTests : IDisposable
             m_game.Press(Keys.Down);
             m_game.Press(Keys.Enter);
             LobbyList none = m_game.WaitFor<LobbyList>(120);
-            Assert.Equal("No Servers Found", ((menus.MenuContainer)Field(none, "m_menu")).GetText(0));
+            Assert.Equal("No Servers Found", ((menus.MenuContainer)Field<object>(none, "m_menu")).GetText(0));
             m_game.Press(Keys.Enter);
             m_game.WaitFor<OnlineMenu>(30);
 
@@ -257,10 +253,10 @@ public class OnlineJobTests : IDisposable
             m_game.Press(Keys.Down);
             m_game.Press(Keys.Enter);               // Find Server
             LobbyList list = m_game.WaitFor<LobbyList>(120);
-            Assert.Equal("Peer", ((menus.MenuContainer)Field(list, "m_menu")).GetText(0));
+            Assert.Equal("Peer", ((menus.MenuContainer)Field<object>(list, "m_menu")).GetText(0));
             m_game.Press(Keys.Enter);
             LobbyScreen lobby = m_game.WaitFor<LobbyScreen>(120);
-            Assert.False((bool)Field(lobby, "m_host"));
+            Assert.False((bool)Field<object>(lobby, "m_host"));
             Until(() => Players(lobby).Count == 2, 120, "both players listed");
             Assert.Equal(new[] { "Peer", "Tester" }, Players(lobby).OrderBy(n => n));
             Assert.Equal(1, ScreenStorage.ScreenCount());
@@ -283,7 +279,7 @@ public class OnlineJobTests : IDisposable
             m_game.WaitFor<CreateServerMenu>(60);
             PeerPress(Keys.Right, Keys.Right, Keys.Enter);   // Invite Friend
             LobbyScreen lobby = m_game.WaitFor<LobbyScreen>(300);
-            Assert.False((bool)Field(lobby, "m_host"));
+            Assert.False((bool)Field<object>(lobby, "m_host"));
             Assert.Equal("Peer", SteamMatchmaking.GetLobbyData(new CSteamID(LobbyId(lobby)), "name"));
             Until(() => Players(lobby).Count == 2, 120, "both players listed");
             Assert.Equal(1, ScreenStorage.ScreenCount());
@@ -349,7 +345,7 @@ public class OnlineJobTests : IDisposable
             m_game.Press(Keys.Right);
             m_game.Press(Keys.Enter);               // Kick Player
             LobbyKickScreen kick = m_game.WaitFor<LobbyKickScreen>(30);
-            Assert.Equal("Peer", ((menus.MenuContainer)Field(kick, "m_menu")).GetText(0));
+            Assert.Equal("Peer", ((menus.MenuContainer)Field<object>(kick, "m_menu")).GetText(0));
             m_game.Press(Keys.Enter);
             m_game.WaitFor<LobbyScreen>(30);
             WaitPeer("screen KickMessage");
@@ -393,7 +389,7 @@ public class OnlineJobTests : IDisposable
             m_game.Press(Keys.Enter);               // Start Match
             m_game.WaitFor<GameController>(300);
             WaitPeer("screen GameController", 300);
-            FieldScreen field = ((List<Screen>)typeof(ScreenStorage).GetField("sm_screens", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).OfType<FieldScreen>().Single();
+            FieldScreen field = (Stack()).OfType<FieldScreen>().Single();
             Assert.True(field.IsNetworked());
             // Whoever has the first turn takes it (the card ignores input for its first second)
             // and lets it run out holding nothing: the turn clock (a minute) is wound on to its
@@ -404,7 +400,7 @@ public class OnlineJobTests : IDisposable
             {
                 m_game.Press(SaveManager.KeysUsed[4]);
                 m_game.WaitFor<FieldScreen>(30);
-                object clock = Field(field, "m_timer");
+                object clock = Field<object>(field, "m_timer");
                 clock.GetType().GetProperty("Time").SetValue(clock, 200);
             }
             else
@@ -415,14 +411,14 @@ public class OnlineJobTests : IDisposable
             }
             GameOver over = m_game.WaitFor<GameOver>(300);
             // GameOver's "Loser" is the index whose name it shows as "<name> Wins".
-            Assert.Equal(mine ? "Peer" : "Tester", ((List<string>)Field(over, "m_playerNames"))[(int)Field(over, "Loser")].Trim());
+            Assert.Equal(mine ? "Peer" : "Tester", ((List<string>)Field<object>(over, "m_playerNames"))[(int)Field<object>(over, "Loser")].Trim());
             WaitPeer("screen GameOver", 300);
             // The host shows the result 10 s (+4 s) before it sends everyone back; wound on too.
             typeof(GameOver).GetField("timer", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(over, 500);
             typeof(GameOver).GetField("timer2", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(over, 500);
             LobbyScreen lobby = m_game.WaitFor<LobbyScreen>(1200);
             WaitPeer("screen LobbyScreen", 300);
-            Assert.True((bool)Field(lobby, "m_host"));
+            Assert.True((bool)Field<object>(lobby, "m_host"));
         });
     }
 }
@@ -486,9 +482,9 @@ internal class StartupHook
                         keys = new[] { Enum.Parse<Keys>(parts[1]) };
                     if (parts[0] == "wind")
                     {
-                        foreach (Screen f in ((List<Screen>)typeof(ScreenStorage).GetField("sm_screens", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).OfType<FieldScreen>())
+                        foreach (Screen f in (Stack()).OfType<FieldScreen>())
                         {
-                            object clock = typeof(FieldScreen).GetField("m_timer", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(f);
+                            object clock = Field<object>(f, "m_timer");
                             clock.GetType().GetProperty("Time").SetValue(clock, 200);
                         }
                     }
@@ -496,9 +492,9 @@ internal class StartupHook
                         LobbyScreen.NETWORK_VER = int.Parse(parts[1]);
                     if (parts[0] == "chat" && ScreenStorage.PeekScreen() is LobbyScreen)
                     {
-                        object menu = typeof(LobbyScreen).GetField("m_lobbyMenu", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(ScreenStorage.PeekScreen());
-                        object chat = menu.GetType().GetField("m_chatMenu", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(menu);
-                        foreach (string l in (List<string>)chat.GetType().GetField("m_chatList", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(chat))
+                        object menu = Field<object>(ScreenStorage.PeekScreen(), "m_lobbyMenu");
+                        object chat = Field<object>(menu, "m_chatMenu");
+                        foreach (string l in Field<List<string>>(chat, "m_chatList"))
                             Console.WriteLine("chat " + l);
                     }
                 }

@@ -10,6 +10,7 @@ using menus;
 using Screens;
 using Screens.Menus;
 using TormeBex;
+using static GameFixture;
 
 [Collection("Game")]
 public class PartyJobTests
@@ -19,18 +20,6 @@ public class PartyJobTests
     public PartyJobTests(GameFixture game)
     {
         m_game = game;
-    }
-
-    /// <summary>A private field of the object (or of its base classes).</summary>
-    static T Field<T>(object o, string name)
-    {
-        for (Type t = o.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-            if (f != null)
-                return (T)f.GetValue(o);
-        }
-        throw new MissingFieldException(o.GetType().Name, name);
     }
 
     /// <summary>Moves the cursor of the top screen's menu to the option starting with label, by
@@ -50,7 +39,7 @@ public class PartyJobTests
     /// <summary>The topmost screen of type T on the stack, waiting up to the given frames.</summary>
     T InStack<T>(int maxFrames = 10) where T : Screen
     {
-        List<Screen> stack = (List<Screen>)typeof(ScreenStorage).GetField("sm_screens", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+        List<Screen> stack = Stack();
         for (int i = 0; i < maxFrames && !stack.OfType<T>().Any(); i++)
             m_game.Frame();
         T found = stack.OfType<T>().LastOrDefault();
