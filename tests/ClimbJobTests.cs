@@ -5,13 +5,14 @@ using GameComponents;
 using Microsoft.Xna.Framework.Input;
 using Screens;
 using Screens.Menus;
+using TormeBex;
 using static GameFixture;
 
 /// <summary>
 /// The climbing jobs through the game's own menus: the solo Basic Climb (J04), the local 1 vs 1
-/// climb (J05), the pre-turn card (J16), the pause (J17) and the result screen (J18). The
-/// rounds' state is private, so a few reads (and, for the one-minute turn clock, one write) go
-/// through reflection.
+/// climb (J05), the pre-turn card (J16), the pause (J17) and playing again from the result (J18).
+/// The rounds' state is private, so a few reads (and, for the one-minute turn clock, one write)
+/// go through reflection.
 /// </summary>
 [Collection("Game")]
 public class ClimbJobTests
@@ -70,36 +71,40 @@ public class ClimbJobTests
     }
 
     /// <summary>
-    /// J04 + J18: a solo Basic Climb stacks a climber, then ending a turn inside the spawn zone
-    /// ends the run; confirming the result saves the height with its pose and goes to the menu.
+    /// J04: a solo Basic Climb has no clock and no end. End Turn inside the spawn zone does
+    /// nothing; out of it, the climber becomes a statue and the next one spawns. The player
+    /// leaves through the pause menu, and no score is saved.
     /// </summary>
     [Fact]
-    public void J04_SoloBasicClimbStacksEndsAndSavesTheHeightOnConfirm()
+    public void J04_SoloBasicClimbStacksStatuesUntilLeftThroughThePause()
     {
         m_game.Run(() =>
         {
             ForgetScores("0Basic Climb");
             StartClimb(0);
             FieldScreen field = TakeCard();
+            Assert.False(field.TimerCondition);
             IList statues = Field<IList>(field, "m_statues");
             Assert.Single(statues); // the goat
+            PhysicsShape climber = Field<PhysicsShape>(field, "m_playerShape");
+
+            m_game.Press(Keys.Space);
+            Assert.Single(statues);
+            Assert.Same(climber, Field<PhysicsShape>(field, "m_playerShape"));
 
             CrawlOutOfSpawn(field);
             m_game.Press(Keys.Space);
             Assert.Equal(2, statues.Count);
+            Assert.NotSame(climber, Field<PhysicsShape>(field, "m_playerShape"));
             Assert.Same(field, ScreenStorage.PeekScreen()); // no card after the first turn
 
-            m_game.Frames(5);
-            m_game.Press(Keys.Space);
-            GameOver over = m_game.WaitFor<GameOver>(2);
-            Assert.Single(Field<List<string>>(over, "m_playerNames"));
-            Assert.False(SaveManager.Scores.ContainsKey("0Basic Climb")); // saved on confirm only
-
-            m_game.Press(Keys.Space);
+            m_game.Press(Keys.Escape);
+            m_game.WaitFor<NewPause>(1);
+            m_game.Press(Keys.Down);
+            m_game.Press(Keys.Down);
+            m_game.Press(Keys.Enter);
             m_game.WaitFor<TopMenu>(2);
-            Assert.Equal(new List<float> { Field<int>(over, "m_shownHeight") }, SaveManager.Scores["0Basic Climb"]);
-            Assert.NotEmpty(SaveManager.ScorePosePositions["0Basic Climb"][0]);
-            Assert.True(System.IO.File.Exists("MountSave.sav"));
+            Assert.False(SaveManager.Scores.ContainsKey("0Basic Climb"));
         });
     }
 

@@ -111,7 +111,10 @@ public class ModeJobTests
         return line;
     }
 
-    /// <summary>J08: Long Distance Climb and 5 Minute Dash, to "Height Reached" and a saved score.</summary>
+    /// <summary>
+    /// J08: Long Distance Climb and 5 Minute Dash, to "Height Reached" and a saved score. J18: the
+    /// result is saved only on confirm, with the climber's pose, into the save file.
+    /// </summary>
     [Fact]
     public void J08_HeightChallengesEndWithHeightReachedAndSaveTheScore()
     {
@@ -125,7 +128,12 @@ public class ModeJobTests
             int before = Clock(climb).Time;
             m_game.Frames(5);
             Assert.InRange(Clock(climb).Time, 110000, before - 1);
-            ConfirmResult(RunOutClock(climb), "Height Reached", "feet", "0Long Distance Climb");
+            SaveManager.Scores.Remove("0Long Distance Climb");
+            GameOver over = RunOutClock(climb);
+            Assert.False(SaveManager.Scores.ContainsKey("0Long Distance Climb"));
+            ConfirmResult(over, "Height Reached", "feet", "0Long Distance Climb");
+            Assert.NotEmpty(SaveManager.ScorePosePositions["0Long Distance Climb"][0]);
+            Assert.True(System.IO.File.Exists("MountSave.sav"));
 
             FieldScreen dash = StartSolo(3);
             Assert.IsType<Enviroment.DefaultField>(Field<object>(dash, "m_env"));
@@ -206,10 +214,10 @@ public class ModeJobTests
     }
 
     /// <summary>
-    /// J11: Man Crafting has no clock; End Turn sets the climber down as a statue wherever it is
-    /// (no grip or line to beat, only outside the spawn zones) and hands over a fresh climber;
-    /// End Turn in a spawn zone ends the run, and its result is saved under the bare environment
-    /// key, since the mode has no name.
+    /// J11: Man Crafting has no clock and no end; End Turn sets the climber down as a statue
+    /// wherever it is (no grip or line to beat, only outside the spawn zones) and hands over a
+    /// fresh climber, and does nothing in a spawn zone. The player leaves through the pause menu,
+    /// and nothing is saved.
     /// </summary>
     [Fact]
     public void J11_ManCraftingBuildsFreelyWithoutAClock()
@@ -237,15 +245,17 @@ public class ModeJobTests
             Assert.Same(craft, ScreenStorage.PeekScreen());
             Assert.Equal(clock, Clock(craft).Time);
 
-            // The fresh climber stands in the spawn zone: End Turn there ends the run.
+            // The fresh climber stands in the spawn zone: End Turn there does nothing.
+            PhysicsShape second = Field<PhysicsShape>(craft, "m_playerShape");
             m_game.Press(SaveManager.KeysUsed[4]);
-            m_game.WaitFor<GameOver>(5);
-            m_game.Press(SaveManager.KeysUsed[4]);
+            Assert.Equal(2, statues.Count);
+            Assert.Same(second, Field<PhysicsShape>(craft, "m_playerShape"));
+
+            PressAll(Keys.Escape);
+            m_game.WaitFor<NewPause>(1);
+            PressAll(Keys.Down, Keys.Down, Keys.Enter);
             m_game.WaitFor<TopMenu>(5);
-            Assert.True(SaveManager.Scores.ContainsKey("0"));
-            SaveManager.Scores.Remove("0");
-            SaveManager.ScorePosePositions.Remove("0");
-            SaveManager.ScorePoseRotations.Remove("0");
+            Assert.False(SaveManager.Scores.ContainsKey("0"));
         });
     }
 

@@ -849,8 +849,7 @@ namespace Screens
         /// <summary>
         /// Callback from the player controller. It locks in early once the climber is past the line
         /// and outside spawn zones, but only if the rules allow an instant lock: TurnTimeRules 2
-        /// below the 75-statue cap, in-air freeze, or the climber is welded to the pile. Under
-        /// TurnTimeRules 2 a turn that cannot lock in (inside a spawn zone) ends through EndTurn.
+        /// below the 75-statue cap, in-air freeze, or the climber is welded to the pile.
         /// </summary>
         public void TryEndTurn()
         {
@@ -871,11 +870,6 @@ namespace Screens
 
                         LockPlayer();
                     }
-                }
-                else if (m_roundOptions.TurnTimeRules == 2)
-                {
-                    // No clock runs under rules 2, so a turn that cannot lock in ends here.
-                    EndTurn(false, false);
                 }
             }
         }
