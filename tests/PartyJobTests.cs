@@ -181,8 +181,10 @@ public class PartyJobTests
                 m_game.Frame();
             }
             Assert.Equal(0, Field<int>(king, "m_goatPlayer"));
+            int held = scores[0];
             m_game.Frames(10);
-            Assert.InRange(scores[0], 100, 1000);
+            Assert.True(scores[0] > held);
+            Assert.Equal(0, scores[1]);
 
             for (int i = 0; i < 5 && Field<int>(king, "m_goatPlayer") == 0; i++)
             {
