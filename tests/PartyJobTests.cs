@@ -304,7 +304,7 @@ public class PartyJobTests
 
     /// <summary>J30: Import Head / Import Body list the pictures in custom_heads/ and
     /// custom_bodies/ (the initial letter jumps to a file); the picked path is stored in the outfit
-    /// and saved, and the picture is loaded onto the preview climber.</summary>
+    /// and saved, and the picture shows in its own colours on the preview climber.</summary>
     [Fact]
     public void J30_ImportHeadAndBodyPictures()
     {
@@ -313,11 +313,15 @@ public class PartyJobTests
         var team = new List<OutfitDefinition> { new OutfitDefinition(false) };
         WithTeams(new List<List<OutfitDefinition>> { team }, new List<string> { "IMPORT" }, 0, () =>
         {
+            Color picture = new Color(201, 13, 157);
             foreach (string file in new[] { head, body })
             {
                 using (var tex = new Microsoft.Xna.Framework.Graphics.Texture2D(m_game.Device, 8, 8))
                 using (var stream = System.IO.File.Create(file))
+                {
+                    tex.SetData(Enumerable.Repeat(picture, 64).ToArray());
                     tex.SaveAsPng(stream, 8, 8);
+                }
             }
             try
             {
@@ -338,6 +342,18 @@ public class PartyJobTests
                 Assert.True(System.IO.File.Exists(team[0].CustomBody), team[0].CustomBody);
                 Assert.True(Renderer.TextureContainer.HasPage("custom_" + team[0].CustomFace));
                 Assert.True(Renderer.TextureContainer.HasPage("custom_" + team[0].CustomBody));
+                Vector2 dim = SceneRenderer.GetScreenDim();
+                Color[] pixels = new Color[(int)dim.X * (int)dim.Y];
+                using (var target = new Microsoft.Xna.Framework.Graphics.RenderTarget2D(m_game.Device, (int)dim.X, (int)dim.Y))
+                {
+                    m_game.Device.SetRenderTarget(target);
+                    ScreenStorage.Draw(new TimeTracker());
+                    SceneRenderer.RenderScene();
+                    SceneRenderer.EndRendering();
+                    m_game.Device.SetRenderTarget(null);
+                    target.GetData(pixels);
+                }
+                Assert.Contains(picture, pixels);
 
                 SaveManager.Load();
                 Assert.Equal(team[0].CustomFace, SaveManager.Outfits[0][0].CustomFace);

@@ -23,12 +23,12 @@ public static class ParticleManager
         Vector2 m_pos, m_velocity, m_accel, m_origin;
         float m_depth, m_startScale, m_endScale, m_rotation, m_spin;
         int m_lifeMs, m_ageMs;
-        bool m_fade, m_additive, m_flatColor;
+        bool m_fade, m_additive;
         Color m_startColor, m_endColor;
 
         internal bool Alive { get { return m_ageMs < m_lifeMs; } }
 
-        /// <summary>spin is in radians per second.</summary>
+        /// <summary>spin is in radians per second; flatColor (no lighting) is how every particle draws here.</summary>
         public void Initialize(SpriteImage img, Vector2 pos, float depth, int lifeMs, Vector2 velocity, bool fade, Color startColor, Color endColor,
             float startScale, float endScale, bool additive = false, Vector2 accel = default(Vector2), float rotation = 0f, float spin = 0f,
             Vector2 origin = default(Vector2), bool flatColor = false)
@@ -50,7 +50,6 @@ public static class ParticleManager
             m_rotation = rotation;
             m_spin = spin;
             m_origin = origin;
-            m_flatColor = flatColor;
         }
 
         internal void Update(TimeTracker gameTime)
@@ -67,8 +66,7 @@ public static class ParticleManager
             float width = MathHelper.Lerp(m_startScale, m_endScale, t);
             Vector2 size = new Vector2(width, m_source.Width != 0 ? width * m_source.Height / m_source.Width : 0f);
             Color c = Color.Lerp(m_startColor, m_endColor, t) * (m_fade ? 1f - t : 1f);
-            SceneRenderer.QueueSprite(m_image.GetSpritePage().DiffuseTex, m_source, m_pos, size, m_origin, m_rotation, c, false, m_flatColor,
-                m_additive, false, m_depth);
+            SceneRenderer.QueueSprite(m_image.GetSpritePage().DiffuseTex, m_source, m_pos, size, m_origin, m_rotation, c, false, m_additive, false, m_depth);
         }
     }
 

@@ -38,7 +38,6 @@ namespace Renderer
         static int sm_effectMode;
         static List<QueuedItem> sm_queue = new List<QueuedItem>();
         static Dictionary<fonts, SpriteFont> sm_fonts = new Dictionary<fonts, SpriteFont>();
-        static Dictionary<Texture2D, Texture2D> sm_silhouettes = new Dictionary<Texture2D, Texture2D>();
         /// <summary>Additive blending for premultiplied colours.</summary>
         static readonly BlendState sm_additive = new BlendState
         {
@@ -51,7 +50,6 @@ namespace Renderer
             sm_batch = new SpriteBatch(device);
             sm_screenDim = new Vector2(width, height);
             sm_queue.Clear();
-            sm_silhouettes.Clear();
             sm_fonts.Clear();
             foreach (fonts f in Enum.GetValues(typeof(fonts)))
                 sm_fonts[f] = content.Load<SpriteFont>(FontAsset(f));
@@ -179,12 +177,12 @@ namespace Renderer
         /// centre, both in world units; the pivot is placed at pos.
         /// </summary>
         internal static void QueueSprite(Texture2D tex, Rectangle source, Vector2 pos, Vector2 size, Vector2 origin, float rotation,
-            Color color, bool mirrored, bool flat, bool additive, bool screenSpace, float depth)
+            Color color, bool mirrored, bool additive, bool screenSpace, float depth)
         {
             if (tex == null || source.Width == 0 || source.Height == 0 || size.X == 0 || size.Y == 0)
                 return;
             QueuedItem item = new QueuedItem();
-            item.Texture = flat ? GetSilhouette(tex) : tex;
+            item.Texture = tex;
             item.Source = source;
             item.Position = pos;
             item.Scale = size / new Vector2(source.Width, source.Height);
@@ -202,25 +200,6 @@ namespace Renderer
         {
             item.Order = sm_queue.Count;
             sm_queue.Add(item);
-        }
-
-        /// <summary>
-        /// White copy of a texture keeping its alpha, so tinting it gives a flat silhouette.
-        /// </summary>
-        static Texture2D GetSilhouette(Texture2D tex)
-        {
-            Texture2D flat;
-            if (!sm_silhouettes.TryGetValue(tex, out flat))
-            {
-                Color[] data = new Color[tex.Width * tex.Height];
-                tex.GetData(data);
-                for (int i = 0; i < data.Length; i++)
-                    data[i] = new Color(data[i].A, data[i].A, data[i].A, data[i].A);
-                flat = new Texture2D(sm_device, tex.Width, tex.Height);
-                flat.SetData(data);
-                sm_silhouettes[tex] = flat;
-            }
-            return flat;
         }
 
         /// <summary>Kept for the frame loop; there is one unlit effect.</summary>

@@ -18,7 +18,7 @@ namespace Renderer
         public Color Color { get; set; }
         public float Alpha { get; set; }
         public float Rotation { get; set; }
-        /// <summary>Draws a silhouette of the sprite in Color.</summary>
+        /// <summary>Drawn flat, without normal-map lighting; every sprite draws unlit here, so it changes nothing.</summary>
         public bool FlatColor { get; set; }
         public bool Mirrored { get; set; }
         public bool Additive { get; set; }
@@ -77,7 +77,7 @@ namespace Renderer
         public override void Draw(TimeTracker gameTime)
         {
             SceneRenderer.QueueSprite(m_image.GetSpritePage().DiffuseTex, m_texRect, Position, SurfaceScale, Origin, Rotation,
-                Color * Alpha, Mirrored, FlatColor, Additive, InScreenSpace, Depth);
+                Color * Alpha, Mirrored, Additive, InScreenSpace, Depth);
         }
     }
 }
