@@ -47,16 +47,23 @@ public class RendererTests
         return spr;
     }
 
+    /// <summary>Higher depth is in front, whatever the queue order; a whole-page sprite given no
+    /// depth is a backdrop, behind a field's boxes (-0.1).</summary>
     [Fact]
     public void HigherDepthDrawsInFrontWhateverTheQueueOrder()
     {
         m_gfx.Run(() =>
         {
             Square(Vector2.Zero, 5f, Color.Red, 20).Draw(new TimeTracker());
-            Square(Vector2.Zero, 1f, Color.Blue, 40).Draw(new TimeTracker());
+            Square(Vector2.Zero, -0.1f, Color.Blue, 40).Draw(new TimeTracker());
+            SpriteInstance backdrop = TextureContainer.GetSprite("images/whitesquare");
+            backdrop.SurfaceScale = new Vector2(200, 100);
+            backdrop.Color = Color.Lime;
+            backdrop.Draw(new TimeTracker());
             Color[] px = Render();
             Assert.Equal(Color.Red, px[100 * 400 + 200]);
             Assert.Equal(Color.Blue, px[100 * 400 + 230]);
+            Assert.Equal(Color.Lime, px[100 * 400 + 300]);
         });
     }
 

@@ -62,9 +62,10 @@ namespace Renderer
         }
 
         /// <summary>
-        /// A sprite showing the whole page.
+        /// A sprite showing the whole page. Its callers use it for backdrops, so by default it sits
+        /// behind the fields.
         /// </summary>
-        public static SpriteInstance GetSprite(string name, Vector2 position = default(Vector2), float depth = 0f)
+        public static SpriteInstance GetSprite(string name, Vector2 position = default(Vector2), float depth = -100f)
         {
             Texture2D tex = GetTexture(name);
             return GetSprite(name, new Rectangle(0, 0, tex.Width, tex.Height), position, depth);
