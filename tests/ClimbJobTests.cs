@@ -98,11 +98,7 @@ public class ClimbJobTests
             Assert.NotSame(climber, Field<PhysicsShape>(field, "m_playerShape"));
             Assert.Same(field, ScreenStorage.PeekScreen()); // no card after the first turn
 
-            m_game.Press(Keys.Escape);
-            m_game.WaitFor<NewPause>(1);
-            m_game.Press(Keys.Down);
-            m_game.Press(Keys.Down);
-            m_game.Press(Keys.Enter);
+            m_game.ExitThroughPause();
             m_game.WaitFor<TopMenu>(2);
             Assert.False(SaveManager.Scores.ContainsKey("0Basic Climb"));
         });
@@ -169,10 +165,7 @@ public class ClimbJobTests
             Assert.NotSame(field, again);
             Assert.Equal(1, ScreenStorage.ScreenCount());
 
-            m_game.Press(Keys.Escape);
-            m_game.Press(Keys.Down);
-            m_game.Press(Keys.Down);
-            m_game.Press(Keys.Enter);
+            m_game.ExitThroughPause();
             m_game.WaitFor<TopMenu>(1);
             Assert.Equal(1, ScreenStorage.ScreenCount());
         });

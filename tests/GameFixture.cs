@@ -88,6 +88,37 @@ public sealed class GameFixture : IDisposable
     }
 
     /// <summary>
+    /// Renders the queued frame into a width x height target cleared to black and returns its
+    /// pixels.
+    /// </summary>
+    public Color[] Render(int width, int height)
+    {
+        Color[] pixels = new Color[width * height];
+        using (RenderTarget2D target = new RenderTarget2D(Device, width, height))
+        {
+            Device.SetRenderTarget(target);
+            Device.Clear(Color.Black);
+            Renderer.SceneRenderer.RenderScene();
+            Renderer.SceneRenderer.EndRendering();
+            Device.SetRenderTarget(null);
+            target.GetData(pixels);
+        }
+        return pixels;
+    }
+
+    /// <summary>
+    /// Leaves a round through its pause menu: Esc, then "Exit to Main Menu".
+    /// </summary>
+    public void ExitThroughPause()
+    {
+        Press(Keys.Escape);
+        WaitFor<Screens.NewPause>(1);
+        Press(Keys.Down);
+        Press(Keys.Down);
+        Press(Keys.Enter);
+    }
+
+    /// <summary>
     /// Starts the game over as the settings menu does (Game1.ReInit), then closes the start-up
     /// notices above the main menu.
     /// </summary>

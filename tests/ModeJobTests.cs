@@ -251,9 +251,7 @@ public class ModeJobTests
             Assert.Equal(2, statues.Count);
             Assert.Same(second, Field<PhysicsShape>(craft, "m_playerShape"));
 
-            PressAll(Keys.Escape);
-            m_game.WaitFor<NewPause>(1);
-            PressAll(Keys.Down, Keys.Down, Keys.Enter);
+            m_game.ExitThroughPause();
             m_game.WaitFor<TopMenu>(5);
             Assert.False(SaveManager.Scores.ContainsKey("0"));
         });

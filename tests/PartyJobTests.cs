@@ -343,17 +343,8 @@ public class PartyJobTests
                 Assert.True(Renderer.TextureContainer.HasPage("custom_" + team[0].CustomFace));
                 Assert.True(Renderer.TextureContainer.HasPage("custom_" + team[0].CustomBody));
                 Vector2 dim = SceneRenderer.GetScreenDim();
-                Color[] pixels = new Color[(int)dim.X * (int)dim.Y];
-                using (var target = new Microsoft.Xna.Framework.Graphics.RenderTarget2D(m_game.Device, (int)dim.X, (int)dim.Y))
-                {
-                    m_game.Device.SetRenderTarget(target);
-                    ScreenStorage.Draw(new TimeTracker());
-                    SceneRenderer.RenderScene();
-                    SceneRenderer.EndRendering();
-                    m_game.Device.SetRenderTarget(null);
-                    target.GetData(pixels);
-                }
-                Assert.Contains(picture, pixels);
+                ScreenStorage.Draw(new TimeTracker());
+                Assert.Contains(picture, m_game.Render((int)dim.X, (int)dim.Y));
 
                 SaveManager.Load();
                 Assert.Equal(team[0].CustomFace, SaveManager.Outfits[0][0].CustomFace);

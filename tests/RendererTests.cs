@@ -23,22 +23,6 @@ public class RendererTests
         });
     }
 
-    /// <summary>Renders the queued frame and returns the 400x200 target's pixels.</summary>
-    Color[] Render()
-    {
-        Color[] pixels = new Color[400 * 200];
-        using (RenderTarget2D target = new RenderTarget2D(m_gfx.Device, 400, 200))
-        {
-            m_gfx.Device.SetRenderTarget(target);
-            m_gfx.Device.Clear(Color.Black);
-            SceneRenderer.RenderScene();
-            SceneRenderer.EndRendering();
-            m_gfx.Device.SetRenderTarget(null);
-            target.GetData(pixels);
-        }
-        return pixels;
-    }
-
     static SpriteInstance Square(Vector2 pos, float depth, Color color, float size)
     {
         SpriteInstance spr = TextureContainer.GetSprite("images/whitesquare", pos, depth);
@@ -60,7 +44,7 @@ public class RendererTests
             backdrop.SurfaceScale = new Vector2(200, 100);
             backdrop.Color = Color.Lime;
             backdrop.Draw(new TimeTracker());
-            Color[] px = Render();
+            Color[] px = m_gfx.Render(400, 200);
             Assert.Equal(Color.Red, px[100 * 400 + 200]);
             Assert.Equal(Color.Blue, px[100 * 400 + 230]);
             Assert.Equal(Color.Lime, px[100 * 400 + 300]);
@@ -75,7 +59,7 @@ public class RendererTests
             SceneRenderer.MoveCamera(new Vector2(30, 10), 0f, 2f);
             // Virtual screen = (world - camera) * zoom + screenDim / 2 = (140, 70): pixel (280, 140).
             Square(new Vector2(50, 20), 0f, Color.White, 4).Draw(new TimeTracker());
-            Color[] px = Render();
+            Color[] px = m_gfx.Render(400, 200);
             Assert.Equal(Color.White, px[140 * 400 + 280]);
             Assert.Equal(Color.Black, px[100 * 400 + 200]);
             // The inverse that ControlManager uses maps the virtual point back to the sprite.
@@ -96,10 +80,10 @@ public class RendererTests
             spr.SurfaceScale = new Vector2(20);
             spr.GetSpriteImage().X = 2;
             spr.Draw(new TimeTracker());
-            Assert.Equal(Color.Red, Render()[100 * 400 + 200]);
+            Assert.Equal(Color.Red, m_gfx.Render(400, 200)[100 * 400 + 200]);
             spr.RecalcTexCoordinates();
             spr.Draw(new TimeTracker());
-            Assert.Equal(Color.Lime, Render()[100 * 400 + 200]);
+            Assert.Equal(Color.Lime, m_gfx.Render(400, 200)[100 * 400 + 200]);
         });
     }
 
