@@ -216,12 +216,12 @@ namespace GameComponents
         }
 
         /// <summary>
-        /// Both hands take sprite 8's rotation; the left hand's offset uses it while its position
-        /// comes from sprite 7.
+        /// Each hand takes its own sprite's rotation; the left hand's offset and position both
+        /// come from sprite 7.
         /// </summary>
         public Vector2 LeftHand(PhysicsShape statue)
         {
-            return statue.sprites[7].Position + VectorTools.Rotate(new Vector2(-40, 0), statue.sprites[8].Rotation);
+            return statue.sprites[7].Position + VectorTools.Rotate(new Vector2(-40, 0), statue.sprites[7].Rotation);
         }
 
         public Vector2 RightHand(PhysicsShape statue)
@@ -306,10 +306,10 @@ namespace GameComponents
                 && nFeet > minScale)
             {
                 // just check the two climbers nearest to the ground
-                float minX = statues.Last().GetBoundMins().X;
-                float maxX = statues.Last().GetBoundMaxs().X;
-                minX = Math.Min(minX, statues[statues.Count - 2].GetBoundMins().X);
-                maxX = Math.Max(maxX, statues[statues.Count - 2].GetBoundMaxs().X);
+                float minX = statues[1].GetBoundMins().X;
+                float maxX = statues[1].GetBoundMaxs().X;
+                minX = Math.Min(minX, statues[2].GetBoundMins().X);
+                maxX = Math.Max(maxX, statues[2].GetBoundMaxs().X);
                 return CommonComponents.GetFeetFromRange(maxX - minX) > requiredDeviation;
             }
             return false;
@@ -321,8 +321,8 @@ namespace GameComponents
             const int requiredCount = 6;
             const float maxDistance = 80;
 
-            // Needs at least 7 climbers. Only the run that ends at the top climber counts, since
-            // the count resets on any gap.
+            // Needs at least 7 climbers. A qualifying run anywhere up the tower counts, even if
+            // a later gap resets the count.
             if (statues.Count - 1 >= requiredCount)
             {
                 // The final value determined to meet the criteria for the achievement.
@@ -341,6 +341,9 @@ namespace GameComponents
                         nLinkCount++;
                     else
                         nLinkCount = 1;
+
+                    if (nLinkCount >= requiredCount)
+                        return true;
                 }
 
                 // Return the appropriate result.
