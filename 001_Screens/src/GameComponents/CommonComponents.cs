@@ -222,7 +222,7 @@ namespace GameComponents
                         if (playerShapes[index].jointObjs[i].BodyA == playerShapes[index].m_phyObjs[j].GetGeom())
                         {
                             replace = true;
-                            p = PhysicsObjectManager.CreatePhysicalRepresentation(chestRad, m_playerDefs[scaleInd].m_joints.m_pos[i], Category.Cat1, true);
+                            p = PhysicsObjectManager.CreatePhysicalRepresentation(chestRad, m_playerDefs[scaleInd].m_joints.m_pos[i] + pos, Category.Cat1, true);
                             PhysicsObjectManager.GetSimulation().RemoveJoint(playerShapes[index].jointObjs[i]);
                             playerShapes[index].jointObjs[i] = JointFactory.CreateRevoluteJoint(p.GetGeom(), playerShapes[index].jointObjs[i].BodyB, playerShapes[index].jointObjs[i].BodyB.GetLocalPoint(p.GetGeom().Position));
                             PhysicsObjectManager.GetSimulation().AddJoint(playerShapes[index].jointObjs[i]);
@@ -230,7 +230,7 @@ namespace GameComponents
                         else if (playerShapes[index].jointObjs[i].BodyB == playerShapes[index].m_phyObjs[j].GetGeom())
                         {
                             replace = true;
-                            // Only this branch adds pos to the anchor; the BodyA branch does not.
+                            // Both branches add pos to the anchor.
                             p = PhysicsObjectManager.CreatePhysicalRepresentation(chestRad, m_playerDefs[scaleInd].m_joints.m_pos[i] + pos, Category.Cat1, true);
                             PhysicsObjectManager.GetSimulation().RemoveJoint(playerShapes[index].jointObjs[i]);
                             playerShapes[index].jointObjs[i] = JointFactory.CreateRevoluteJoint(playerShapes[index].jointObjs[i].BodyA, p.GetGeom(), p.GetGeom().GetLocalPoint(p.GetGeom().Position));
