@@ -246,9 +246,14 @@ namespace GameComponents
             }
         }
 
+        private float Along(Vector2 v)
+        {
+            return m_isHoriz ? v.X : v.Y;
+        }
+
         /// <summary>
-        /// Slides m_startIndex to the first rock no more than 1000 left of the camera, then draws
-        /// rocks over about the next 2000 in X.
+        /// Slides m_startIndex to the first rock no more than 1000 behind the camera along the
+        /// track, then draws rocks over about the next 2000 along it.
         /// </summary>
         public void Draw(TimeTracker gameTime)
         {
@@ -256,19 +261,19 @@ namespace GameComponents
             int blah = m_startIndex;
 
             // This runs only the first time; later calls step back first so that a camera moving
-            // left is still followed.
+            // backward is still followed.
             if (m_startIndex < 0) m_startIndex = 0;
             else
             {
-                for (; m_rockPositions[m_startIndex].X > m_camPosition.X - 1000 && m_startIndex > 0; m_startIndex--) { }
+                for (; Along(m_rockPositions[m_startIndex]) > Along(m_camPosition) - 1000 && m_startIndex > 0; m_startIndex--) { }
             }
-            for(; m_rockPositions[m_startIndex].X < m_camPosition.X - 1000 && 
+            for(; Along(m_rockPositions[m_startIndex]) < Along(m_camPosition) - 1000 && 
                 m_startIndex < m_rockPositions.Count - 1; m_startIndex ++ ){}
 
-            var xval = m_rockPositions[m_startIndex].X;
-            for (int i = 0; m_startIndex + i < m_rockPositions.Count && xval < m_rockPositions[m_startIndex].X + 2000; i++)
+            var xval = Along(m_rockPositions[m_startIndex]);
+            for (int i = 0; m_startIndex + i < m_rockPositions.Count && xval < Along(m_rockPositions[m_startIndex]) + 2000; i++)
             {
-                xval = m_rockPositions[m_startIndex + i].X;
+                xval = Along(m_rockPositions[m_startIndex + i]);
                 var p = m_rockLibrary[m_rockIndexesUsed[m_startIndex + i]]
                     [m_libraryIndexes[m_startIndex + i]];
                 // Pooled bodies are moved into place only when the window start changed, since the
