@@ -38,7 +38,7 @@ namespace GameComponents
             // With an empty last name only the first initial is used; with both empty the result
             // is just ".".
             if (LastName.Length > 0)
-            { m_initials = FirstName[0] + "." + LastName[0] + "."; }
+            { m_initials = (FirstName.Length > 0 ? FirstName[0] + "." : "") + LastName[0] + "."; }
             else
             {
                 if (FirstName.Length > 0)
