@@ -253,7 +253,7 @@ namespace GameplayComponents
                 m_networkSession.Update();
                 // GetState reports Lobby until the real session first reaches Lobby. After that it
                 // passes the real state through.
-                if (m_bWaitingLobbyState && GetState() == NetworkSessionState.Lobby)
+                if (m_bWaitingLobbyState && GetPureState() == NetworkSessionState.Lobby)
                 {
                     m_bWaitingLobbyState = false;
                 }
