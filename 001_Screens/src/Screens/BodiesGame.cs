@@ -509,7 +509,7 @@ namespace Screens
                         if (m_player.jointObjs[j].BodyA == m_player.m_phyObjs[i].GetGeom())
                         {
                             move = true;
-                            pr = PhysicsObjectManager.CreatePhysicalRepresentation(defRadius, m_playerDef.m_joints.m_pos[j],
+                            pr = PhysicsObjectManager.CreatePhysicalRepresentation(defRadius, m_playerDef.m_joints.m_pos[j] + pos,
                                 Category.Cat1, true);
 
 
