@@ -96,42 +96,79 @@ namespace Screens
             AddUnlocks();
         }
 
+        private void NewUnlock(string code)
+        {
+            if (!m_unlocks.ContainsKey(code))
+            {
+                m_unlocks[code] = new List<OutfitDefinition>();
+            }
+            m_unlocks[code].Add(new OutfitDefinition(false));
+        }
+
         public void AddUnlocks()
         {
+            NewUnlock("FRIENDSHIP");
             m_unlocks["FRIENDSHIP"].Last().SkinTone = new Color(212, 179, 204);
 
+            NewUnlock("STARSEED");
             m_unlocks["STARSEED"].Last().SkinTone = new Color(51, 166, 148);
 
+            NewUnlock("SPACETIME");
             m_unlocks["SPACETIME"].Last().SkinTone = new Color(13, 198, 16);
+            NewUnlock("SPACETIME");
             m_unlocks["SPACETIME"].Last().SkinTone = new Color(225, 221, 0);
 
+            NewUnlock("NOTNAKED");
             m_unlocks["NOTNAKED"].Last().Face = 2000;
+            NewUnlock("NOTNAKED");
             m_unlocks["NOTNAKED"].Last().Hat = 2000;
+            NewUnlock("NOTNAKED");
             m_unlocks["NOTNAKED"].Last().Body = 2000;
+            NewUnlock("NOTNAKED");
             m_unlocks["NOTNAKED"].Last().Face = 2001;
+            NewUnlock("NOTNAKED");
             m_unlocks["NOTNAKED"].Last().Hat = 2001;
+            NewUnlock("NOTNAKED");
             m_unlocks["NOTNAKED"].Last().Body = 2001;
+            NewUnlock("NOTNAKED");
             m_unlocks["NOTNAKED"].Last().Face = 2002;
+            NewUnlock("NOTNAKED");
             m_unlocks["NOTNAKED"].Last().Hat = 2002;
+            NewUnlock("NOTNAKED");
             m_unlocks["NOTNAKED"].Last().Body = 2002;
+            NewUnlock("NOTNAKED");
             m_unlocks["NOTNAKED"].Last().Face = 2003;
+            NewUnlock("NOTNAKED");
             m_unlocks["NOTNAKED"].Last().Hat = 2003;
+            NewUnlock("NOTNAKED");
             m_unlocks["NOTNAKED"].Last().Body = 2003;
+            NewUnlock("NOTNAKED");
             m_unlocks["NOTNAKED"].Last().Hat = 2004;
 
+            NewUnlock("PAINTMENOW");
             m_unlocks["PAINTMENOW"].Last().SkinTone = new Color(204, 255, 0);
+            NewUnlock("PAINTMENOW");
             m_unlocks["PAINTMENOW"].Last().SkinTone = new Color(98, 141, 52);
+            NewUnlock("PAINTMENOW");
             m_unlocks["PAINTMENOW"].Last().SkinTone = new Color(172, 115, 86);
+            NewUnlock("PAINTMENOW");
             m_unlocks["PAINTMENOW"].Last().SkinTone = new Color(151, 65, 0);
+            NewUnlock("PAINTMENOW");
             m_unlocks["PAINTMENOW"].Last().SkinTone = new Color(144, 66, 109);
+            NewUnlock("PAINTMENOW");
             m_unlocks["PAINTMENOW"].Last().SkinTone = new Color(90, 0, 49);
+            NewUnlock("PAINTMENOW");
             m_unlocks["PAINTMENOW"].Last().SkinTone = new Color(40, 0, 90);
+            NewUnlock("PAINTMENOW");
             m_unlocks["PAINTMENOW"].Last().SkinTone = new Color(61, 131, 146);
 
             m_unlockTexts.Add("PAINTMENOW","A BUNCH OF BODY PAINTS");
 
+            NewUnlock("...");
             m_unlocks["..."].Last().SkinTone = new Color(216, 68, 66);
+            NewUnlock("...");
             m_unlocks["..."].Last().SkinTone = new Color(153, 1, 0);
+            NewUnlock("...");
             m_unlocks["..."].Last().SkinTone = new Color(61, 89, 101);
         }
 
