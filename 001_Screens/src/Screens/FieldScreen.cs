@@ -1125,7 +1125,7 @@ namespace Screens
             m_env.Draw(gameTime);
             // Statue 0 is the goat, which is drawn through m_goat. Only statues within 600 units
             // of the camera vertically are drawn.
-            for (int i = 1; i < m_statues.Count; i++)
+            for (int i = m_roundOptions.HasGoat ? 1 : 0; i < m_statues.Count; i++)
             {
                 if (Math.Abs(m_statues[i].sprites[0].Position.Y - SceneRenderer.GetCameraPosition().Y) < 600)
                 {
@@ -1454,11 +1454,10 @@ namespace Screens
                     UpdatePlayerState();
                 }
 
-                int delayedCount = Steam.P2PNetworking.DelayedPacketCount;
                 // Reads all fresh packets and replays packets that were delayed earlier. A packet
                 // from a later turn is delayed until this peer has caught up with the lock-in that
                 // precedes it.
-                while (Steam.P2PNetworking.GetNetworkPacket() || delayedCount > 0)
+                while (Steam.P2PNetworking.GetNetworkPacket())
                 {
                     if (m_allPlayerIDs.Contains(Steam.P2PNetworking.Sender.m_SteamID))//packages from kicked players should be returned
                     {
