@@ -372,6 +372,7 @@ namespace Screens
                 descriptions.Add("No Servers Found");
                 return;
             }
+            index2 = 0;
             isBrowsingServers = true;
         }
         public void CreateGame()
