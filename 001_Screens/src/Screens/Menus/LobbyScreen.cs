@@ -528,8 +528,11 @@ namespace Screens.Menus
             int numMemb = SteamMatchmaking.GetNumLobbyMembers(new CSteamID(m_lobbyID));
             Logger.Log("number of players " + numMemb);
             CSteamID me = SteamUser.GetSteamID();
-            m_playersToWaitOn.Add(me.m_SteamID);
-            m_readyPlayers.Add(false);
+            if (!m_playersToWaitOn.Contains(me.m_SteamID))
+            {
+                m_playersToWaitOn.Add(me.m_SteamID);
+                m_readyPlayers.Add(false);
+            }
             Steam.P2PNetworking.Write(numMemb);
             Steam.P2PNetworking.Write(me.m_SteamID);
             Logger.Log("host " + me.m_SteamID);
@@ -540,8 +543,11 @@ namespace Screens.Menus
                 {
                     Steam.P2PNetworking.Write(id.m_SteamID);
                     Logger.Log("player " + id.m_SteamID);
-                    m_playersToWaitOn.Add(id.m_SteamID);
-                    m_readyPlayers.Add(false);
+                    if (!m_playersToWaitOn.Contains(id.m_SteamID))
+                    {
+                        m_playersToWaitOn.Add(id.m_SteamID);
+                        m_readyPlayers.Add(false);
+                    }
                 }
             }
             Logger.Log("wrote players");
@@ -742,13 +748,18 @@ namespace Screens.Menus
                         {
                             // okay go packet
                             // send ready to play packets
+                            if (!fromOwner)
+                            {
+                                Logger.Log("ignoring okay go packet from " + Steam.P2PNetworking.Sender.m_SteamID);
+                                continue;
+                            }
                             LoadGame();
                             SendReadyToPlay();
                             return;
                         }
                         else if ((TypePacket & 32) == 32)
                         {
-                            throw new Exception("got unexpected start message");
+                            Logger.Log("got unexpected start message from " + Steam.P2PNetworking.Sender.m_SteamID);
                         }
                         else if ((TypePacket & 128) == 128)
                         {
