@@ -448,7 +448,7 @@ namespace Screens.Menus
             {
                 //If the player left and there was no one to take ownership of the 
                 //Steam lobby... exit back to the main menu for the client.
-                if (ScreenStorage.PeekScreen() is LobbyScreen)
+                if (ScreenStorage.PeekScreen() is LobbyScreenOld)
                 {
                     GoBack();
                     new KickMessage();
@@ -490,8 +490,11 @@ namespace Screens.Menus
 
             CSteamID self = SteamUser.GetSteamID();
 
-            m_playersToWaitOn.Add(self.m_SteamID);
-            m_readyPlayers.Add(false);
+            if (!m_playersToWaitOn.Contains(self.m_SteamID))
+            {
+                m_playersToWaitOn.Add(self.m_SteamID);
+                m_readyPlayers.Add(false);
+            }
 
             Steam.P2PNetworking.Write(playerCount);
             Steam.P2PNetworking.Write(self.m_SteamID);
@@ -503,8 +506,11 @@ namespace Screens.Menus
                 {
                     Steam.P2PNetworking.Write(member.m_SteamID);
                     Logger.Log("player " + member.m_SteamID);
-                    m_playersToWaitOn.Add(member.m_SteamID);
-                    m_readyPlayers.Add(false);
+                    if (!m_playersToWaitOn.Contains(member.m_SteamID))
+                    {
+                        m_playersToWaitOn.Add(member.m_SteamID);
+                        m_readyPlayers.Add(false);
+                    }
                     
                 }
             }
@@ -678,7 +684,7 @@ namespace Screens.Menus
                                     Steam.P2PNetworking.GetByte());
 
                             }
-                            m_outfitsReceived.Add(Steam.P2PNetworking.Sender.m_SteamID, newOutfits);
+                            m_outfitsReceived[Steam.P2PNetworking.Sender.m_SteamID] = newOutfits;
                         }
 
                         else if ((contentByte & 0x08) == 0x08)
@@ -708,13 +714,18 @@ namespace Screens.Menus
                         }
                         else if ((contentByte & 0x10) == 0x10)
                         {
+                            if (!IsSenderLobbyOwner())
+                            {
+                                Logger.Log("ignoring okay go packet from " + Steam.P2PNetworking.Sender.m_SteamID);
+                                continue;
+                            }
                             LoadGame();
                             SendReadyToPlay();
                             return;
                         }
                         else if ((contentByte & 0x20) == 0x20)
                         {
-                            throw new Exception("got unexpected start message");
+                            Logger.Log("got unexpected start message from " + Steam.P2PNetworking.Sender.m_SteamID);
                         }
                         else if ((contentByte & 0x80) == 0x80)
                         {
