@@ -84,7 +84,7 @@ namespace Screens
 
         /// <summary>
         /// This adds a closed rectangle to the in-progress shape (the fifth point repeats the
-        /// first) and then starts a new shape. No line sprites are added here.
+        /// first), adds a line sprite for each new segment and then starts a new one-point shape.
         /// </summary>
         public void CreateRect(Vector2 pos, Vector2 scale)
         {
@@ -93,7 +93,17 @@ namespace Screens
             m_shapeDef.m_shapes.Last().AddPoint(pos + scale / 2);
             m_shapeDef.m_shapes.Last().AddPoint(pos + new Vector2(-scale.X, scale.Y) / 2);
             m_shapeDef.m_shapes.Last().AddPoint(pos - scale / 2);
+            List<Vector2> pts = m_shapeDef.m_shapes.Last().m_points;
+            for (int j = pts.Count - 6; j < pts.Count - 1; j++)
+            {
+                m_lines.Add(TextureContainer.GetSprite("images/whitesquare", new Vector2(), 100f));
+                m_lines.Last().SurfaceScale = new Vector2((pts[j + 1] - pts[j]).Length(), 3);
+                m_lines.Last().Rotation = VectorTools.GetAngleFromVector(pts[j + 1] - pts[j]);
+                m_lines.Last().Position = (pts[j + 1] + pts[j]) / 2;
+            }
             m_shapeDef.AddShape();
+            m_shapeDef.m_shapes.Last().AddPoint(new Vector2());
+            m_shapeDef.m_shapes.Last().CollisionGroup = 1;
         }
         
         public override void Draw(TimeTracker gameTime)
@@ -275,12 +285,14 @@ namespace Screens
                 }
 
                 maxA = new Vector2();
-                // This joint loop has no distance limit. With no joint highlighted, the first
-                // joint is taken, and after that the closest joint wins.
+                // Only joints within 20 units of the cursor count. With no joint highlighted, the
+                // first such joint is taken, and after that the closest joint wins.
                 for (int i = 0; i < m_joints.Count; i++)
                 {
                     Vector2 d = ControlManager.CursorPositionCamera() - m_joints[i].Position;
                     float t = d.Length();
+                    if (t >= 20)
+                        continue;
                     if (m_jointHighlight >= 0)
                     {
                         d = m_joints[i].Position - ControlManager.CursorPositionCamera();
