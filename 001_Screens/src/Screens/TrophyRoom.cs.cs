@@ -530,7 +530,7 @@ namespace Screens
                         if (m_playerShape.Last().jointObjs[k].BodyA == m_playerShape.Last().m_phyObjs[j].GetGeom())
                         {
                             success = true;
-                            p = PhysicsHandler.PhysicsObjectManager.CreatePhysicalRepresentation(size, m_playerDef.m_joints.m_pos[k],
+                            p = PhysicsHandler.PhysicsObjectManager.CreatePhysicalRepresentation(size, m_playerDef.m_joints.m_pos[k] + pos,
                                 FarseerPhysics.Dynamics.Category.Cat1, true);
 
                             // The old joint is removed from the simulation before its slot is
