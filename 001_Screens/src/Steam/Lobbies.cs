@@ -9,6 +9,11 @@ namespace Steam
     /// </summary>
     public class Lobbies
     {
+        private static CallResult<LobbyCreated_t> publicLobbyCreated;
+        private static CallResult<LobbyCreated_t> privateLobbyCreated;
+        private static CallResult<LobbyMatchList_t> lobbyMatchList;
+        private static CallResult<LobbyEnter_t> lobbyEntered;
+
         public void Init()
         {
 
@@ -21,14 +26,14 @@ namespace Steam
         {
             Logger.Log("creating public lobby");
             var callback = SteamMatchmaking.CreateLobby(ELobbyType.k_ELobbyTypePublic, players);
-            new CallResult<LobbyCreated_t>(func, callback);
+            publicLobbyCreated = new CallResult<LobbyCreated_t>(func, callback);
         }
 
         public static void CreatePrivateLobby(int players, CallResult<LobbyCreated_t>.APIDispatchDelegate func)
         {
             Logger.Log("creating private lobby");
             var callback = SteamMatchmaking.CreateLobby(ELobbyType.k_ELobbyTypeFriendsOnly, players);
-            new CallResult<LobbyCreated_t>(func, callback);
+            privateLobbyCreated = new CallResult<LobbyCreated_t>(func, callback);
         }
 
         public static void FindLobbies(CallResult<LobbyMatchList_t>.APIDispatchDelegate func, ELobbyDistanceFilter dist)
@@ -41,14 +46,14 @@ namespace Steam
             SteamMatchmaking.AddRequestLobbyListNumericalFilter("netVersion", LobbyScreen.NETWORK_VER, ELobbyComparison.k_ELobbyComparisonEqual);
             SteamMatchmaking.AddRequestLobbyListDistanceFilter(dist);
             var callback = SteamMatchmaking.RequestLobbyList();
-            new CallResult<LobbyMatchList_t>(func, callback);
+            lobbyMatchList = new CallResult<LobbyMatchList_t>(func, callback);
         }
 
         public static void JoinLobby(CSteamID lobby, CallResult<LobbyEnter_t>.APIDispatchDelegate func)
         {
             Logger.Log("joining lobby");
             var callback = SteamMatchmaking.JoinLobby(lobby);
-            new CallResult<LobbyEnter_t>(func, callback);
+            lobbyEntered = new CallResult<LobbyEnter_t>(func, callback);
         }
 
         public static void LeaveLobby(ulong lobby)
