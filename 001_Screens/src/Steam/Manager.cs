@@ -21,6 +21,8 @@ namespace Steam
 
         public static bool HasLeaderboard;
         static SteamLeaderboard_t LeaderboardHandle;
+        static CallResult<LeaderboardScoresDownloaded_t> DownloadCallResult;
+        static CallResult<LeaderboardFindResult_t> FindCallResult;
 
         static int ScoreToSave;
         static bool SavingScore;
@@ -93,7 +95,7 @@ namespace Steam
                 HasLeaderboard = false;
                 var hSteamAPICall = SteamUserStats.FindLeaderboard(s);
                 // The CallResult must stay alive until Steam dispatches the result.
-                var callResult = new CallResult<LeaderboardFindResult_t>(OnFindLeaderboard, hSteamAPICall);
+                FindCallResult = new CallResult<LeaderboardFindResult_t>(OnFindLeaderboard, hSteamAPICall);
             }
         }
 
@@ -132,7 +134,8 @@ namespace Steam
             {
                 Logger.Log("downloading leaderboard");
                 SteamAPICall_t call = SteamUserStats.DownloadLeaderboardEntries(LeaderboardHandle, request, startrange, endrange);
-                CallResult<LeaderboardScoresDownloaded_t> as2 =
+                // Kept in a field so it stays alive until Steam dispatches the result.
+                DownloadCallResult =
                 new CallResult<LeaderboardScoresDownloaded_t>(func, call);
             }
         }
