@@ -103,13 +103,15 @@ namespace TormeBex
                 for (int i = 0; i < placed.Count; i++)
                 {
                     Microsoft.Xna.Framework.Graphics.Texture2D tex = sprites[i].GetSpriteImage().GetSpritePage().DiffuseTex;
-                    // The whole source texture is copied, not just the sprite rectangle, starting
+                    // The source texture is copied, clipped to the placed rect, starting
                     // one pixel inside the placed rect.
                     Color[] texData = new Color[tex.Width * tex.Height];
                     tex.GetData(texData);
-                    for (int k = 0; k < tex.Width; k++)
+                    int copyW = Math.Min(tex.Width, placed[i].Width - 1);
+                    int copyH = Math.Min(tex.Height, placed[i].Height - 1);
+                    for (int k = 0; k < copyW; k++)
                     {
-                        for (int l = 0; l < tex.Height; l++)
+                        for (int l = 0; l < copyH; l++)
                         {
                             // Row-major page index: x + 1024 * y. A rect at (2,2) starts writing
                             // at 3 + 1024 * 3 = 3075.
