@@ -103,17 +103,17 @@ namespace VisualMods
                     // RecalcTexCoordinates must follow.
                     shardInstance.GetSpriteImage().X += left;
                     shardInstance.GetSpriteImage().Width -= left;
-                    shardInstance.SurfaceScale = new Vector2(shardInstance.SurfaceScale.X - left, shardInstance.SurfaceScale.Y);
+                    shardInstance.SurfaceScale = new Vector2(shardInstance.SurfaceScale.X - left * shardScale, shardInstance.SurfaceScale.Y);
                     // Moves the centre by half the cut so the remaining edge stays where it was.
-                    shardInstance.Position += new Vector2(left / 2, 0);
+                    shardInstance.Position += new Vector2(left * shardScale / 2f, 0);
 
                 }
                 int right = (int)((shardInstance.Position.X + shardInstance.SurfaceScale.X / 2 - scale.X / 2) / shardScale);
                 if (right > 0)
                 {
                     shardInstance.GetSpriteImage().Width -= right;
-                    shardInstance.SurfaceScale = new Vector2(shardInstance.SurfaceScale.X - right, shardInstance.SurfaceScale.Y);
-                    shardInstance.Position += new Vector2(-right / 2, 0);
+                    shardInstance.SurfaceScale = new Vector2(shardInstance.SurfaceScale.X - right * shardScale, shardInstance.SurfaceScale.Y);
+                    shardInstance.Position += new Vector2(-right * shardScale / 2f, 0);
 
                 }
                 int top = (int)((-scale.Y/2 - (shardInstance.Position.Y - shardInstance.SurfaceScale.Y / 2)) / shardScale);
@@ -121,16 +121,16 @@ namespace VisualMods
                 {
                     shardInstance.GetSpriteImage().Y += top;
                     shardInstance.GetSpriteImage().Height -= top;
-                    shardInstance.SurfaceScale = new Vector2(shardInstance.SurfaceScale.X, shardInstance.SurfaceScale.Y - top);
-                    shardInstance.Position += new Vector2(0, top/2);
+                    shardInstance.SurfaceScale = new Vector2(shardInstance.SurfaceScale.X, shardInstance.SurfaceScale.Y - top * shardScale);
+                    shardInstance.Position += new Vector2(0, top * shardScale / 2f);
 
                 }
                 int bottom = (int)((shardInstance.Position.Y + shardInstance.SurfaceScale.Y / 2 - scale.Y / 2) / shardScale);
                 if (bottom > 0)
                 {
                     shardInstance.GetSpriteImage().Height -= bottom;
-                    shardInstance.SurfaceScale = new Vector2(shardInstance.SurfaceScale.X, shardInstance.SurfaceScale.Y - bottom);
-                    shardInstance.Position += new Vector2(0, -bottom/2);
+                    shardInstance.SurfaceScale = new Vector2(shardInstance.SurfaceScale.X, shardInstance.SurfaceScale.Y - bottom * shardScale);
+                    shardInstance.Position += new Vector2(0, -bottom * shardScale / 2f);
                 }
                 shardInstance.RecalcTexCoordinates();
                 shardInstance.Alpha = patternAlpha;
