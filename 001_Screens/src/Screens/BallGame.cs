@@ -291,7 +291,7 @@ namespace Screens
                         {
                             foundJoint = true;
 
-                            pr = PhysicsObjectManager.CreatePhysicalRepresentation(gradBoxSize, m_playerDef.m_joints.m_pos[j], Category.Cat1, true);
+                            pr = PhysicsObjectManager.CreatePhysicalRepresentation(gradBoxSize, m_playerDef.m_joints.m_pos[j] + pos, Category.Cat1, true);
                             PhysicsObjectManager.GetSimulation().RemoveJoint(m_playerShape.jointObjs[j]);
                             m_playerShape.jointObjs[j] = FarseerPhysics.Factories.JointFactory.CreateRevoluteJoint(pr.GetGeom(), m_playerShape.jointObjs[j].BodyB, m_playerShape.jointObjs[j].BodyB.GetLocalPoint(pr.GetGeom().Position));
 
