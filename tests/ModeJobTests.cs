@@ -32,18 +32,20 @@ public class ModeJobTests
     /// <summary>Every string a screen queues for drawing in one Draw.</summary>
     static List<string> DrawnTexts(Screen screen)
     {
+        return Drawn<string>(screen, "Text").Where(t => t != null).ToList();
+    }
+
+    /// <summary>The named field (Text, Position...) of each item a screen queues in one Draw.</summary>
+    static List<T> Drawn<T>(Screen screen, string field)
+    {
         FieldInfo queue = typeof(SceneRenderer).GetField("sm_queue", BindingFlags.NonPublic | BindingFlags.Static);
         SceneRenderer.EndRendering();
         screen.Draw(new TimeTracker { ElapsedMilli = 16, FractionOfSecond = 1f / 60f });
-        List<string> texts = new List<string>();
+        List<T> values = new List<T>();
         foreach (object item in (IList)queue.GetValue(null))
-        {
-            string text = (string)item.GetType().GetField("Text").GetValue(item);
-            if (text != null)
-                texts.Add(text);
-        }
+            values.Add((T)item.GetType().GetField(field).GetValue(item));
         SceneRenderer.EndRendering();
-        return texts;
+        return values;
     }
 
     void PressAll(params Keys[] keys)
@@ -209,7 +211,11 @@ public class ModeJobTests
             for (int i = 0; i < 120 && room.GetScore() == 0; i++)
                 m_game.Frame();
             Assert.Equal(1, room.GetScore());
-            Assert.Equal("Final Score 1 points", ConfirmResult(RunOutClock(gems), "Final Score", "points", "0Gem Field"));
+            GameOver over = RunOutClock(gems);
+            // The round's end sets the climber down; with no goat it is statue 0, and it is drawn.
+            PhysicsShape statue = Assert.Single(Field<List<PhysicsShape>>(gems, "m_statues"));
+            Assert.Contains(statue.sprites[0].Position, Drawn<Vector2>(gems, "Position"));
+            Assert.Equal("Final Score 1 points", ConfirmResult(over, "Final Score", "points", "0Gem Field"));
         });
     }
 
