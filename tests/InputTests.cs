@@ -49,7 +49,7 @@ public class InputTests
     static PlayerInput KeyboardPlayer(int controlIndex)
     {
         SaveManager.Load();
-        return new PlayerInput(controlIndex, new List<Buttons>(), new List<Keys>(SaveManager.KeysUsed), null, SaveManager.KeysUsed[4]);
+        return new PlayerInput(controlIndex, new List<Buttons>(), new List<Keys>(SaveManager.KeysUsed), null, SaveManager.KeysUsed[(int)MENUCONTROLMAP.CHECK_MARK]);
     }
 
     [Fact]
@@ -89,7 +89,7 @@ public class InputTests
         Frame();
         PadFrame(0, Buttons.A | Buttons.Start);
         Assert.False(player.IsPressed(0));
-        Frame(SaveManager.KeysUsed[0], SaveManager.KeysUsed[4]);
+        Frame(SaveManager.KeysUsed[0], SaveManager.KeysUsed[(int)MENUCONTROLMAP.CHECK_MARK]);
         Assert.True(player.IsPressed(0));
         Assert.False(player.IsPressed(1));
         Assert.True(player.HitComplete());

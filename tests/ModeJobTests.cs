@@ -70,7 +70,7 @@ public class ModeJobTests
         m_game.Press(Keys.Enter);
         m_game.WaitFor<GameController>(5);
         m_game.Frames(62);
-        m_game.Press(SaveManager.KeysUsed[4]);
+        m_game.Press(SaveManager.KeysUsed[(int)MENUCONTROLMAP.CHECK_MARK]);
         return m_game.WaitFor<FieldScreen>(5);
     }
 
@@ -107,7 +107,7 @@ public class ModeJobTests
         string line = DrawnTexts(over).First(t => t.StartsWith(prefix));
         int shown = int.Parse(line.Substring(prefix.Length).Replace(unit, "").Trim());
         SaveManager.Scores.Remove(key);
-        m_game.Press(SaveManager.KeysUsed[4]);
+        m_game.Press(SaveManager.KeysUsed[(int)MENUCONTROLMAP.CHECK_MARK]);
         m_game.WaitFor<TopMenu>(5);
         Assert.Equal(new List<float> { shown }, SaveManager.Scores[key]);
         return line;
@@ -245,7 +245,7 @@ public class ModeJobTests
             CarryClimber(craft, new Vector2(0, -300));
             m_game.Frames(2);
             PhysicsShape first = Field<PhysicsShape>(craft, "m_playerShape");
-            m_game.Press(SaveManager.KeysUsed[4]);
+            m_game.Press(SaveManager.KeysUsed[(int)MENUCONTROLMAP.CHECK_MARK]);
             Assert.Equal(2, statues.Count);
             Assert.NotSame(first, Field<PhysicsShape>(craft, "m_playerShape"));
             Assert.Same(craft, ScreenStorage.PeekScreen());
@@ -253,7 +253,7 @@ public class ModeJobTests
 
             // The fresh climber stands in the spawn zone: End Turn there does nothing.
             PhysicsShape second = Field<PhysicsShape>(craft, "m_playerShape");
-            m_game.Press(SaveManager.KeysUsed[4]);
+            m_game.Press(SaveManager.KeysUsed[(int)MENUCONTROLMAP.CHECK_MARK]);
             Assert.Equal(2, statues.Count);
             Assert.Same(second, Field<PhysicsShape>(craft, "m_playerShape"));
 
@@ -318,12 +318,12 @@ public class ModeJobTests
                 Assert.Equal(new[] { "AB", "CD" }, names.Select(n => n.Trim()).OrderBy(n => n));
 
                 m_game.Frames(62);
-                m_game.Press(SaveManager.KeysUsed[4]);
+                m_game.Press(SaveManager.KeysUsed[(int)MENUCONTROLMAP.CHECK_MARK]);
                 m_game.WaitFor<FieldScreen>(5);
                 CarryClimber(field, new Vector2(800, 400));
                 GameOver over = m_game.WaitFor<GameOver>(120);
                 Assert.Contains(names[1] + " Wins", DrawnTexts(over));
-                m_game.Press(SaveManager.KeysUsed[4]);
+                m_game.Press(SaveManager.KeysUsed[(int)MENUCONTROLMAP.CHECK_MARK]);
                 m_game.WaitFor<TopMenu>(5);
                 Assert.Equal(savedKeys, SaveManager.Scores.Count);
             }

@@ -398,7 +398,7 @@ public class OnlineJobTests : IDisposable
             m_game.Frames(65);
             if (mine)
             {
-                m_game.Press(SaveManager.KeysUsed[4]);
+                m_game.Press(SaveManager.KeysUsed[(int)MENUCONTROLMAP.CHECK_MARK]);
                 m_game.WaitFor<FieldScreen>(30);
                 object clock = Field<object>(field, "m_timer");
                 clock.GetType().GetProperty("Time").SetValue(clock, 200);

@@ -142,7 +142,7 @@ namespace GameComponents
             List<Buttons> usedButtonsUsed = new List<Buttons>();
             // The fifth configured key is passed separately to the input; the key list needs at
             // least five entries.
-            m_playerInput = new PlayerInput(-1, usedButtonsUsed, usedKeysUsed, null, SaveManager.KeysUsed[4]);
+            m_playerInput = new PlayerInput(-1, usedButtonsUsed, usedKeysUsed, null, SaveManager.KeysUsed[(int)MENUCONTROLMAP.CHECK_MARK]);
 
             // Some generic sprites
             m_glow = TextureContainer.GetSprite("images/glow", new Vector2(), 0);
@@ -254,7 +254,7 @@ namespace GameComponents
                     usedKeysUsed.Add(SaveManager.KeysUsed[i]);
                     m_buttonSprites.Add(ButtonManager.GetKey(usedKeysUsed[i]));
                 }
-                m_playerInput = new PlayerInput(-1, new List<Buttons>(), usedKeysUsed, null, SaveManager.KeysUsed[4]);
+                m_playerInput = new PlayerInput(-1, new List<Buttons>(), usedKeysUsed, null, SaveManager.KeysUsed[(int)MENUCONTROLMAP.CHECK_MARK]);
             }
             else
             {
@@ -266,7 +266,7 @@ namespace GameComponents
                 }
                 // The fifth configured button is passed separately, so the button list needs at
                 // least five entries.
-                m_playerInput = new PlayerInput(joystick, usedButtonsUsed, new List<Keys>(), SaveManager.ButtonsUsed[4], null);
+                m_playerInput = new PlayerInput(joystick, usedButtonsUsed, new List<Keys>(), SaveManager.ButtonsUsed[(int)MENUCONTROLMAP.CHECK_MARK], null);
             }
         }
 

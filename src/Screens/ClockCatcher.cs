@@ -419,7 +419,7 @@ namespace Screens
             {
                 for (int i = 0; i < m_player.Count; ++i)
                 {
-                    if (ControlManager.PressedStart(i) || ControlManager.KeyPressed(SaveManager.KeysUsed[4]))
+                    if (ControlManager.PressedStart(i) || ControlManager.KeyPressed(SaveManager.KeysUsed[(int)MENUCONTROLMAP.CHECK_MARK]))
                     {
                         ScreenStorage.PopScreen("");
                         new ClockCatcher(m_outfits, m_roundOptions, m_playerControlSettings);

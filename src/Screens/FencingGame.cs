@@ -314,7 +314,7 @@ namespace Screens
             {
                 for (int i = 0; i < m_player.Count; i++)
                 {
-                    if (ControlManager.PressedStart(i) || ControlManager.KeyPressed(SaveManager.KeysUsed[4]))
+                    if (ControlManager.PressedStart(i) || ControlManager.KeyPressed(SaveManager.KeysUsed[(int)MENUCONTROLMAP.CHECK_MARK]))
                     {
                         ScreenStorage.PopScreen("");
                         new FencingGame(m_outfits, m_roundOptions, m_scores, m_playerControlSettings);

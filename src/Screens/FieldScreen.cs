@@ -1653,11 +1653,11 @@ namespace Screens
                 m_player.SetControls(m_playerControls[m_playerNum]);
                 if (m_playerControls[m_playerNum] < 0)
                 {
-                    m_endSprite = ButtonManager.GetKey(SaveManager.KeysUsed[4]);
+                    m_endSprite = ButtonManager.GetKey(SaveManager.KeysUsed[(int)MENUCONTROLMAP.CHECK_MARK]);
                 }
                 else
                 {
-                    m_endSprite = ButtonManager.GetButton(SaveManager.ButtonsUsed[4], true);
+                    m_endSprite = ButtonManager.GetButton(SaveManager.ButtonsUsed[(int)MENUCONTROLMAP.CHECK_MARK], true);
                     m_endSprite.SurfaceScale *= 2f;
                 }
             }
@@ -1690,11 +1690,11 @@ namespace Screens
                     m_player.SetControls(newControl);
                     if (newControl < 0)
                     {
-                        m_endSprite = ButtonManager.GetKey(SaveManager.KeysUsed[4]);
+                        m_endSprite = ButtonManager.GetKey(SaveManager.KeysUsed[(int)MENUCONTROLMAP.CHECK_MARK]);
                     }
                     else
                     {
-                        m_endSprite = ButtonManager.GetButton(SaveManager.ButtonsUsed[4], true);
+                        m_endSprite = ButtonManager.GetButton(SaveManager.ButtonsUsed[(int)MENUCONTROLMAP.CHECK_MARK], true);
                         m_endSprite.WidthScale *= 2;
                     }
                 }

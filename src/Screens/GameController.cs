@@ -124,7 +124,7 @@ namespace Screens
                         }
                         m_sprites.Add(ButtonManager.GetButton(BUTTON_TYPES.LS, true));
                         m_sprites.Last().Position = SceneRenderer.GetCameraPosition() + new Vector2(-345, 0);
-                        m_sprites.Add(ButtonManager.GetButton(SaveManager.ButtonsUsed[4], true));
+                        m_sprites.Add(ButtonManager.GetButton(SaveManager.ButtonsUsed[(int)MENUCONTROLMAP.CHECK_MARK], true));
                         m_sprites.Last().Position = SceneRenderer.GetCameraPosition() + new Vector2(-40, 210);
                         m_sprites.Last().WidthScale *= 2;
                     }
@@ -155,7 +155,7 @@ namespace Screens
                             m_sprites.Last().Position = SceneRenderer.GetCameraPosition() + new Vector2(-360 + (i % 2) * 30, 50 + (i / 2) * 30);
                             m_sprites.Last().WidthScale *= 0.25f;
                         }
-                        m_sprites.Add(ButtonManager.GetKey(SaveManager.KeysUsed[4]));
+                        m_sprites.Add(ButtonManager.GetKey(SaveManager.KeysUsed[(int)MENUCONTROLMAP.CHECK_MARK]));
                         m_sprites.Last().Position = SceneRenderer.GetCameraPosition() + new Vector2(-40, 210);
                     }
 
@@ -197,13 +197,13 @@ namespace Screens
                     // connected.
                     if (aiControllerConn || m_bannedController == -1)
                     {
-                        m_sprites.Add(ButtonManager.GetButton(SaveManager.ButtonsUsed[4], true));
+                        m_sprites.Add(ButtonManager.GetButton(SaveManager.ButtonsUsed[(int)MENUCONTROLMAP.CHECK_MARK], true));
                         m_sprites.Last().Position = new Vector2(-40f, 210) + SceneRenderer.GetCameraPosition();
                         m_sprites.Last().WidthScale *= 2;
                     }
                     else
                     {
-                        m_sprites.Add(ButtonManager.GetKey(SaveManager.KeysUsed[4]));
+                        m_sprites.Add(ButtonManager.GetKey(SaveManager.KeysUsed[(int)MENUCONTROLMAP.CHECK_MARK]));
                         m_sprites.Last().Position = SceneRenderer.GetCameraPosition() + new Vector2(-40, 210);
                     }
                 }
@@ -265,7 +265,7 @@ namespace Screens
             {
                 // The keyboard start key only works when some controller is banned; the popped
                 // value "-1" tells the screen below that the keyboard started the turn.
-                if (ControlManager.KeyPressed(SaveManager.KeysUsed[4]) && m_bannedController != -1)
+                if (ControlManager.KeyPressed(SaveManager.KeysUsed[(int)MENUCONTROLMAP.CHECK_MARK]) && m_bannedController != -1)
                 {
                     ScreenStorage.PopScreen("-1");
                     return;
@@ -276,7 +276,7 @@ namespace Screens
                     {
                         // The popped value is the controller index as text, so the screen below
                         // knows which pad will play.
-                        if (ControlManager.PressedButton(i, SaveManager.ButtonsUsed[4]) && m_bannedController != i)
+                        if (ControlManager.PressedButton(i, SaveManager.ButtonsUsed[(int)MENUCONTROLMAP.CHECK_MARK]) && m_bannedController != i)
                         {
                             ScreenStorage.PopScreen("" + i);
                             break;

@@ -323,9 +323,9 @@ namespace Screens
             {
                 for (int i = 0; i < m_player.Count; i++)
                 {
-                    // KeysUsed[4] is a keyboard alternative to Start. Either one restarts with the
+                    // KeysUsed[(int)MENUCONTROLMAP.CHECK_MARK] is a keyboard alternative to Start. Either one restarts with the
                     // same outfits, options and controls.
-                    if (ControlManager.PressedStart(i) || ControlManager.KeyPressed(SaveManager.KeysUsed[4]))
+                    if (ControlManager.PressedStart(i) || ControlManager.KeyPressed(SaveManager.KeysUsed[(int)MENUCONTROLMAP.CHECK_MARK]))
                     {
                         ScreenStorage.PopScreen("");
                         new KingGoat(m_outfits, m_roundOptions, m_playerControlSettings);

@@ -308,12 +308,12 @@ namespace Screens
                             // pad pressed A when the room was built, so the key binding is shown.
                             if (m_controller >= 0)
                             {
-                                CommonComponents.CleanTextDraw(SaveManager.ButtonsUsed[4] + " - Open Leaderboard", .7f,
+                                CommonComponents.CleanTextDraw(SaveManager.ButtonsUsed[(int)MENUCONTROLMAP.CHECK_MARK] + " - Open Leaderboard", .7f,
                                     Renderer.SceneRenderer.GetCameraPosition() + new Vector2(0, -200), true);
                             }
                             else
                             {
-                                CommonComponents.CleanTextDraw(SaveManager.KeysUsed[4] + " - Open Leaderboard", .7f,
+                                CommonComponents.CleanTextDraw(SaveManager.KeysUsed[(int)MENUCONTROLMAP.CHECK_MARK] + " - Open Leaderboard", .7f,
                                     Renderer.SceneRenderer.GetCameraPosition() + new Vector2(0, -200), true);
                             }
                             
@@ -419,8 +419,8 @@ namespace Screens
                     // shows where the button does nothing, or the reverse.
                     if (Math.Abs(m_basePositions[i].X - m_playerShape[0].sprites[0].Position.X) < 180)
                     {
-                        if (ControlManager.KeyPressed(SaveManager.KeysUsed[4]) || 
-                            (m_controller>=0 && ControlManager.PressedButton(m_controller,SaveManager.ButtonsUsed[4])))
+                        if (ControlManager.KeyPressed(SaveManager.KeysUsed[(int)MENUCONTROLMAP.CHECK_MARK]) || 
+                            (m_controller>=0 && ControlManager.PressedButton(m_controller,SaveManager.ButtonsUsed[(int)MENUCONTROLMAP.CHECK_MARK])))
                         {
                             // The board name is the full mode name followed by the display name.
                             // That differs from the score key, which keeps only the mode's first

@@ -22,7 +22,7 @@ namespace Screens.Menus
             m_menu.AddOption("Right Foot - " + UsedString(SaveManager.ButtonsUsed[1]), SelectAction, SetControl, new List<string>());
             m_menu.AddOption("Left Hand - " + UsedString(SaveManager.ButtonsUsed[2]), SelectAction, SetControl, new List<string>());
             m_menu.AddOption("Right Hand - " + UsedString(SaveManager.ButtonsUsed[3]), SelectAction, SetControl, new List<string>());
-            m_menu.AddOption("End Turn - " + UsedString(SaveManager.ButtonsUsed[4]), SelectAction, SetControl, new List<string>());
+            m_menu.AddOption("End Turn - " + UsedString(SaveManager.ButtonsUsed[(int)MENUCONTROLMAP.CHECK_MARK]), SelectAction, SetControl, new List<string>());
             // Back stays last so it does not shift the binding row indices.
             m_menu.AddOption("Back", SelectAction, GoBack, new List<string>());
         }

@@ -24,7 +24,7 @@ namespace Screens.Menus
             m_menu.AddOption("Right Foot - " + UsedString(SaveManager.KeysUsed[1]), SelectAction, SetControl, new List<string>());
             m_menu.AddOption("Left Hand - " + UsedString(SaveManager.KeysUsed[2]), SelectAction, SetControl, new List<string>());
             m_menu.AddOption("Right Hand - " + UsedString(SaveManager.KeysUsed[3]), SelectAction, SetControl, new List<string>());
-            m_menu.AddOption("End Turn - " + UsedString(SaveManager.KeysUsed[4]), SelectAction, SetControl, new List<string>());
+            m_menu.AddOption("End Turn - " + UsedString(SaveManager.KeysUsed[(int)MENUCONTROLMAP.CHECK_MARK]), SelectAction, SetControl, new List<string>());
             // Back must stay after the five binding rows so cursor positions 0-4 keep matching the
             // KeysUsed slots.
             m_menu.AddOption("Back", SelectAction, GoBack, new List<string>());
