@@ -258,7 +258,7 @@ namespace GameComponents
         public void Draw(TimeTracker gameTime)
         {
             m_camPosition = SceneRenderer.GetCameraPosition();
-            int blah = m_startIndex;
+            int previousStartIndex = m_startIndex;
 
             // This runs only the first time; later calls step back first so that a camera moving
             // backward is still followed.
@@ -270,15 +270,15 @@ namespace GameComponents
             for(; Along(m_rockPositions[m_startIndex]) < Along(m_camPosition) - 1000 && 
                 m_startIndex < m_rockPositions.Count - 1; m_startIndex ++ ){}
 
-            var xval = Along(m_rockPositions[m_startIndex]);
-            for (int i = 0; m_startIndex + i < m_rockPositions.Count && xval < Along(m_rockPositions[m_startIndex]) + 2000; i++)
+            var trackPos = Along(m_rockPositions[m_startIndex]);
+            for (int i = 0; m_startIndex + i < m_rockPositions.Count && trackPos < Along(m_rockPositions[m_startIndex]) + 2000; i++)
             {
-                xval = Along(m_rockPositions[m_startIndex + i]);
+                trackPos = Along(m_rockPositions[m_startIndex + i]);
                 var p = m_rockLibrary[m_rockIndexesUsed[m_startIndex + i]]
                     [m_libraryIndexes[m_startIndex + i]];
                 // Pooled bodies are moved into place only when the window start changed, since the
                 // same instance may be serving another position.
-                if (blah != m_startIndex)
+                if (previousStartIndex != m_startIndex)
                 {
                     p.m_phyObjs[0].Enabled = true;
                     p.m_phyObjs[0].Static = true;

@@ -51,7 +51,7 @@ namespace Screens
         int m_iSubMenu;
 
         RenderLight m_light;
-        SpriteInstance m_bah;
+        SpriteInstance m_holdMarker;
 
         List<string> m_descriptions;
 
@@ -86,7 +86,7 @@ namespace Screens
         /// </summary>
         public void GeneratePeople()
         {
-            m_bah = TextureContainer.GetSprite("images/whitesquare", new Vector2(), 10000f);
+            m_holdMarker = TextureContainer.GetSprite("images/whitesquare", new Vector2(), 10000f);
 
             m_player = new List<PhysicsShape>();
             m_Sensors = new List<List<PhysicalRepresentation>>();
@@ -776,9 +776,9 @@ namespace Screens
                     }
                 }
             }
-            // m_bah follows the first figure's hold target, converted from physics units to render
-            // units.
-            m_bah.Position = PhysicsObjectManager.CONVERSION * m_hold[0].WorldAnchorB;
+            // m_holdMarker follows the first figure's hold target, converted from physics units to
+            // render units.
+            m_holdMarker.Position = PhysicsObjectManager.CONVERSION * m_hold[0].WorldAnchorB;
             m_light.Draw(gameTime);
             
             // At most 7 entries are shown. HandleInput wraps the cursor within the same limit.

@@ -55,10 +55,10 @@ namespace VisualMods
             botMid.Position = pos + MathTools.VectorTools.Rotate(-new Vector2(0, edgeScale / 2f - scale.Y / 2f), rotation);
             botMid.SurfaceScale = new Vector2(scale.X - 2f * edgeScale, edgeScale);
 
-            Renderer.SpriteInstance turboSprite = Renderer.TextureContainer.GetSprite("images/bevelBox", new Rectangle(CORNERS_SCALE + MID_SCALE / 2, CORNERS_SCALE + MID_SCALE / 2, 1, 1), pos, depth);
+            Renderer.SpriteInstance centerSprite = Renderer.TextureContainer.GetSprite("images/bevelBox", new Rectangle(CORNERS_SCALE + MID_SCALE / 2, CORNERS_SCALE + MID_SCALE / 2, 1, 1), pos, depth);
             // The centre spans the box minus both edges; a box smaller than 2*edgeScale yields a
             // negative scale here.
-            turboSprite.SurfaceScale = scale - new Vector2(2 * edgeScale);
+            centerSprite.SurfaceScale = scale - new Vector2(2 * edgeScale);
             botRight.SurfaceScale = new Vector2(edgeScale);
             botLeft.SurfaceScale = new Vector2(edgeScale); 
             topRight.SurfaceScale = new Vector2(edgeScale); 
@@ -71,7 +71,7 @@ namespace VisualMods
             rightMid.SurfaceScale = new Vector2(edgeScale, scale.Y - 2 * edgeScale);
 
             m_sprites = new List<Renderer.SpriteInstance>();
-            m_sprites.Add(turboSprite);
+            m_sprites.Add(centerSprite);
             m_sprites.Add(botLeft);
             m_sprites.Add(botRight);
             m_sprites.Add(topLeft);
@@ -86,7 +86,7 @@ namespace VisualMods
             for (int spriteLoop = 0; spriteLoop < m_sprites.Count; spriteLoop++)
             {
                 m_sprites[spriteLoop].Color = c;
-                if (m_sprites[spriteLoop] != turboSprite)
+                if (m_sprites[spriteLoop] != centerSprite)
                     m_sprites[spriteLoop].Depth -= 0.0001f + RandomGenConst.GetRand(0f, 0.00004f);
             }
 
@@ -94,7 +94,7 @@ namespace VisualMods
             {
                 // The border is a black square 0.001 behind the centre and larger by border in
                 // each axis, so it shows as an outline of border/2 on every side.
-                m_sprites.Add(Renderer.TextureContainer.GetSprite("images/whitesquare", turboSprite.Position, turboSprite.Depth - 0.001f));
+                m_sprites.Add(Renderer.TextureContainer.GetSprite("images/whitesquare", centerSprite.Position, centerSprite.Depth - 0.001f));
                 m_sprites.Last().SurfaceScale = scale + new Vector2(border);
                 m_sprites.Last().Color = Color.Black;
             }
