@@ -81,8 +81,8 @@ namespace VisualMods
             m_sprites.Add(leftMid);
             m_sprites.Add(rightMid);
 
-            // Frame pieces are pulled slightly in front of the centre, with a small random jitter
-            // so overlapping panels do not z-fight on equal depths.
+            // Frame pieces sit slightly behind the centre (a higher depth is in front), with a small
+            // random jitter so overlapping panels do not z-fight on equal depths.
             for (int spriteLoop = 0; spriteLoop < m_sprites.Count; spriteLoop++)
             {
                 m_sprites[spriteLoop].Color = c;
