@@ -309,7 +309,7 @@ public static class SaveManager
 
                 SFXVolume = reader.ReadInt32();
                 // Maps the 0–10 volume setting to a 0–1 multiplier, e.g. 7 gives 0.7.
-                SoundManager.volumeMod = ((float)SFXVolume) / 10f;
+                SoundManager.volumeMod = SFXVolume / 10f;
                 MusicVolume = reader.ReadInt32();
 
                 SafeForWork = reader.ReadBoolean();
@@ -539,7 +539,7 @@ public static class SaveManager
 
         SFXVolume = 7;
         MusicVolume = 7;
-        SoundManager.volumeMod = ((float)SFXVolume) / 10f;
+        SoundManager.volumeMod = SFXVolume / 10f;
         version = CUR_VER;
 
         DefaultTeam = -1;

@@ -92,7 +92,7 @@ namespace GameComponents
                     Steam.Manager.SetCheevo("Teabag");
             }
 
-            if ((int)mode == 0 && BeingAlone(statues))
+            if (mode == 0 && BeingAlone(statues))
                 Steam.Manager.SetCheevo("AllAlone");
         }
 

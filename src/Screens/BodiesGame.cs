@@ -449,8 +449,8 @@ namespace Screens
             rand *= rand;
             rand = 1 - rand;
 
-            Vector3 c1 = new Vector3((float)253 / 255.0f, (float)200 / 255.0f, (float)158 / 255.0f);
-            Vector3 c2 = new Vector3((float)68 / 255.0f, (float)34 / 255.0f, (float)6 / 255.0f);
+            Vector3 c1 = new Vector3(253 / 255.0f, 200 / 255.0f, 158 / 255.0f);
+            Vector3 c2 = new Vector3(68 / 255.0f, 34 / 255.0f, 6 / 255.0f);
 
             Color c = new Color(c1 * rand + c2 * (1 - rand));
 

@@ -76,7 +76,7 @@ namespace Screens
                 times++;
                 for (int i = 0; i < m_players.Count; i++)
                 {
-                    SteamNetworking.SendP2PPacket(m_players[i], packet, (uint)10, EP2PSend.k_EP2PSendReliable);
+                    SteamNetworking.SendP2PPacket(m_players[i], packet, 10, EP2PSend.k_EP2PSendReliable);
                 }
             }
         }

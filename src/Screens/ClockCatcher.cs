@@ -168,7 +168,7 @@ namespace Screens
             m_roundOptions = roundOptions;
 
             CommonComponents.PlaySong(false);
-            Mp3MusicPlayer.Volume = (float)SaveManager.MusicVolume * .1f;
+            Mp3MusicPlayer.Volume = SaveManager.MusicVolume * .1f;
             m_outfits = outfits;
 
             m_light = new RenderLight(new Vector3(300, -100, 130), 1, 1000, Color.Cyan);

@@ -211,7 +211,7 @@ namespace Screens
                 {
                     for (int x = 0; x < m_characters[y].Count; x++)
                     {
-                        Color col = new Color(0.6f * (float)i, 0.6f * (float)i, 0.6f * (float)i);
+                        Color col = new Color(0.6f * i, 0.6f * i, 0.6f * i);
 
                         // Only the middle pass flickers for the selected cell; the other passes
                         // keep their fixed shade.

@@ -58,7 +58,7 @@ namespace Screens
         public override void Update(TimeTracker gameTime)
         {
             m_backdrop.Update(gameTime);
-            timer -= (int)gameTime.ElapsedMilli;
+            timer -= gameTime.ElapsedMilli;
             if (timer < 800)
             {
                 // Alpha goes from 0 at 800 ms left up to 1 at 0; for example 400 ms left gives

@@ -196,7 +196,7 @@ namespace Screens
             m_light.range = 10000;
             m_light.color = Color.LightGoldenrodYellow;
             m_light.pos = new Vector3(SceneRenderer.GetCameraPosition().X + 900, -SceneRenderer.GetCameraPosition().Y + 400, 130 + 10);
-            m_playerDef = ((TormeBex.PhysicsShapeDefinition)TormeBex.PhysicsShapeDefinition.Generate(1));
+            m_playerDef = TormeBex.PhysicsShapeDefinition.Generate(1);
             m_Bg = TextureContainer.GetSprite("images/menuBg", new Vector2(), -1000f);
             m_Bg.SurfaceScale = SceneRenderer.GetScreenDim();
             SceneRenderer.MoveCamera(new Vector2(), 0, 1);

@@ -174,7 +174,7 @@ namespace Screens
                 m_playerControlSettings = controls;
             }
 
-            MusicPlayer.Mp3MusicPlayer.Volume = (float)SaveManager.MusicVolume * 0.1f;
+            MusicPlayer.Mp3MusicPlayer.Volume = SaveManager.MusicVolume * 0.1f;
             for (int i = 0; i < 2; i++)
             {
 

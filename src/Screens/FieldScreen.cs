@@ -1485,8 +1485,8 @@ namespace Screens
                             needsAction = !lockingIn;
 
 
-                            int newTurnNum = (int)Steam.P2PNetworking.GetInt32();
-                            int clockTime = (int)Steam.P2PNetworking.GetInt32();
+                            int newTurnNum = Steam.P2PNetworking.GetInt32();
+                            int clockTime = Steam.P2PNetworking.GetInt32();
                             // States from an older turn, or stale ones with a later clock, are
                             // ignored; only a newer or equal turn with a countdown time that is
                             // not later is applied.

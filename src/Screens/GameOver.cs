@@ -200,7 +200,7 @@ namespace Screens
                     font = fonts.Small;
                     offset = new Vector2(10, 10);
                     flicker = Color.Black;
-                    flicker.A = (byte)128;
+                    flicker.A = 128;
                 }
                 if (m_playerNames.Count == 1)
                 {

@@ -124,7 +124,7 @@ namespace Screens
                     {
                         if (q != z)
                         {
-                            m_player.Last().m_phyObjs[q].CollidesWith = (Category)0;
+                            m_player.Last().m_phyObjs[q].CollidesWith = 0;
                         }
                     }
 

@@ -202,7 +202,7 @@ namespace Screens
                     // Drawn three times with different fonts, colours and depths, which stacks
                     // them into a shadowed, flickering title. The player number is one more than
                     // the players already added.
-                    SceneRenderer.DrawStringCentered(f, "Player " + (m_Players.Count +1) + " - Press Enter", new Vector2(0f, 0f), c, (float)(1 - x));
+                    SceneRenderer.DrawStringCentered(f, "Player " + (m_Players.Count +1) + " - Press Enter", new Vector2(0f, 0f), c, 1 - x);
                 }
             }
             else
@@ -235,7 +235,7 @@ namespace Screens
                                     float val = TextDrawFlickerManager.GetVal();
                                     c = new Color(val, val, val);
                                 }
-                                SceneRenderer.DrawStringCentered(f, "" + m_characters[i][j], new Vector2(-200 + j * 70, -100 + i * 50), c, (float)(1 - x));
+                                SceneRenderer.DrawStringCentered(f, "" + m_characters[i][j], new Vector2(-200 + j * 70, -100 + i * 50), c, 1 - x);
                                 if (m_characters[i][j] == '<')
                                 {
                                     m_back.Position = new Vector2(-200 + j * 70, -100 + i * 50);
@@ -256,13 +256,13 @@ namespace Screens
                             m = new Color(val, val, val);
                         }
 
-                        SceneRenderer.DrawStringCentered(f, "Player " + (m_Players.Count +1) + " - Type your name", new Vector2(0f, -200f), m, (float)(1 - x));
+                        SceneRenderer.DrawStringCentered(f, "Player " + (m_Players.Count +1) + " - Type your name", new Vector2(0f, -200f), m, 1 - x);
                         string s = "";
                         for (int q = 0; q < m_initials.Count; q++)
                         {
                             s += m_initials[q];
                         }
-                        SceneRenderer.DrawStringCentered(f, s, new Vector2(-100f, 200f), m, (float)(1 - x));
+                        SceneRenderer.DrawStringCentered(f, s, new Vector2(-100f, 200f), m, 1 - x);
 
                     }
                 }
@@ -377,7 +377,7 @@ namespace Screens
                             {
                                 for (int j = 0; j < m_characters[i].Count; j++)
                                 {
-                                    if ((int)k - 65 == (int)m_characters[i][j] - 65)
+                                    if ((int)k - 65 == m_characters[i][j] - 65)
                                     {
                                         yInd = i;
                                         xInd = j;

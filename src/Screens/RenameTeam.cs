@@ -225,7 +225,7 @@ namespace Screens
                             // Compares offsets from A; the back and enter symbols sit before A in
                             // ASCII, so their offsets are negative and can never match a letter
                             // key.
-                            if ((int)c - (int)Keys.A == (int)(m_characters[i][j] - 'A'))
+                            if ((int)c - (int)Keys.A == m_characters[i][j] - 'A')
                             {
                                 yInd = i;
                                 xInd = j;

@@ -390,7 +390,7 @@ namespace TormeBex
             }
             // Applies to both sizes. Depth gets the same small random offset as the key sprites.
             tmp.FlatColor = true;
-            ((DrawableComponent)tmp).Depth += RandomGenIncon.GetRand(0, 0.01f);
+            tmp.Depth += RandomGenIncon.GetRand(0, 0.01f);
             return tmp;
         }
     }

@@ -55,7 +55,7 @@ namespace TormeBex
 
                 if (s.Length > 0)
                 {
-                    m_names[((int)s[0]) - 65].Add(s);
+                    m_names[s[0] - 65].Add(s);
                 }
             }
 
@@ -71,7 +71,7 @@ namespace TormeBex
 
                 if (s.Length > 0)
                 {
-                    m_namesLast[((int)s[0]) - 65].Add(s);
+                    m_namesLast[s[0] - 65].Add(s);
                 }
             }
 

@@ -172,7 +172,7 @@ namespace TormeBex
         public void Write(BinaryWriter writer)
         {
             //We don't need to preserve backwards compatibility with v0.06, so version 0 is the default version from now on.
-            writer.Write((int)0);
+            writer.Write(0);
             //Write rest of the fields.
             writer.Write(Face);
             // Face, Hat and Body are written as full 32-bit ints, even though the ranges used in

@@ -37,8 +37,8 @@ namespace VisualMods
                     imageLib[i].SetSpritePage(TextureContainer.GetPage("images/grainVert"));
                     int x = imageLib[i].X;
                     int y = imageLib[i].Y;
-                    int w = (int)imageLib[i].Width;
-                    int h = (int)imageLib[i].Height;
+                    int w = imageLib[i].Width;
+                    int h = imageLib[i].Height;
 
                     imageLib[i].X = y;
                     // Maps the rectangle onto the rotated vertical sheet by turning its

@@ -710,7 +710,7 @@ namespace Screens.Menus
                                 outfits[i].Hat = Steam.P2PNetworking.GetInt32();
                                 outfits[i].CustomBody = Steam.P2PNetworking.GetString(200);
                                 outfits[i].CustomFace = Steam.P2PNetworking.GetString(200);
-                                outfits[i].SkinTone = new Color((int)Steam.P2PNetworking.GetByte(), (int)Steam.P2PNetworking.GetByte(), (int)Steam.P2PNetworking.GetByte(), (int)Steam.P2PNetworking.GetByte());
+                                outfits[i].SkinTone = new Color(Steam.P2PNetworking.GetByte(), Steam.P2PNetworking.GetByte(), Steam.P2PNetworking.GetByte(), Steam.P2PNetworking.GetByte());
                             }
                             m_outfitsReceived[Steam.P2PNetworking.Sender.m_SteamID] = outfits;
                         }

@@ -104,7 +104,7 @@ namespace Screens.Menus
 			if (m_removeButton != null && m_menu.FullCursorIndex != m_menu.MaxIndex)
 			{
 				m_removeButton.Position = new Vector2(400, 200);
-				((DrawableComponent)m_removeButton).Draw(gameTime);
+                m_removeButton.Draw(gameTime);
 				GameComponents.CommonComponents.CleanTextDraw("Delete Team", 0.5f, m_removeButton.Position + new Vector2(0, 30), true);
 			}
 		}
