@@ -997,7 +997,7 @@ namespace Screens
                     winnerPositions.Add(m_statues[i].sprites[0].Position);
                 }
             }
-            GameOver go = new GameOver(winner,m_line.Position.Y,winnerPositions, m_playerNames, m_networkedPlayerNum >= 0, m_mode,
+            new GameOver(winner,m_line.Position.Y,winnerPositions, m_playerNames, m_networkedPlayerNum >= 0, m_mode,
                 m_statues.Count > 1 ? m_statues.Last() : m_player, new RoundOptions(), true, true, 8, true, 0, null);
         }
         /// <summary>

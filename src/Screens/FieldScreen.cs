@@ -581,14 +581,14 @@ namespace Screens
                     // happens only when their controls are not yet assigned (-2).
                     if (!m_gameOver && ScreenStorage.PeekScreen() == this && (!IsLocal() || m_playerControls[m_playerNum] == -2))
                     {
-                        GameController g = new GameController(m_tourneyNames[m_playerNum], this.IsLocal(), -2, m_playerIDs[m_playerNum], m_networked, this);
+                        new GameController(m_tourneyNames[m_playerNum], this.IsLocal(), -2, m_playerIDs[m_playerNum], m_networked, this);
                     }
                 }
                 else
                 {
-                    GameController g = new GameController(m_tourneyNames[m_playerNum], this.IsLocal(), -2, 0, m_networked, this);
+                    new GameController(m_tourneyNames[m_playerNum], this.IsLocal(), -2, 0, m_networked, this);
                 }
-                PlayerLossPopup p = new PlayerLossPopup(name);
+                new PlayerLossPopup(name);
             }
             else
             {
@@ -654,15 +654,15 @@ namespace Screens
             }
             if (m_roundOptions.CollectsScore)
             {
-                GameOver g = new GameOver(winner, m_env.GetScore(), endPos, m_playerNames, m_networked, m_mode, m_bestClimber == null ? m_playerShape : m_bestClimber, m_roundOptions, playerControlIndex, m_host, m_lobbyPlayerCount, m_pubServer, m_lobbyID, m_allPlayerIDs);
+                new GameOver(winner, m_env.GetScore(), endPos, m_playerNames, m_networked, m_mode, m_bestClimber == null ? m_playerShape : m_bestClimber, m_roundOptions, playerControlIndex, m_host, m_lobbyPlayerCount, m_pubServer, m_lobbyID, m_allPlayerIDs);
             }
             else if (m_roundOptions.IsVerticalGoal)
             {
-                GameOver g = new GameOver(winner, m_line.Position.Y, endPos, m_playerNames, m_networked, m_mode, m_bestClimber == null ? m_playerShape : m_bestClimber, m_roundOptions, playerControlIndex, m_host, m_lobbyPlayerCount, m_pubServer, m_lobbyID, m_allPlayerIDs);
+                new GameOver(winner, m_line.Position.Y, endPos, m_playerNames, m_networked, m_mode, m_bestClimber == null ? m_playerShape : m_bestClimber, m_roundOptions, playerControlIndex, m_host, m_lobbyPlayerCount, m_pubServer, m_lobbyID, m_allPlayerIDs);
             }
             else
             {
-                GameOver g = new GameOver(winner, -m_line.Position.X, endPos, m_playerNames, m_networked, m_mode, m_bestClimber == null ? m_playerShape : m_bestClimber, m_roundOptions, playerControlIndex, m_host, m_lobbyPlayerCount, m_pubServer, m_lobbyID, m_allPlayerIDs);
+                new GameOver(winner, -m_line.Position.X, endPos, m_playerNames, m_networked, m_mode, m_bestClimber == null ? m_playerShape : m_bestClimber, m_roundOptions, playerControlIndex, m_host, m_lobbyPlayerCount, m_pubServer, m_lobbyID, m_allPlayerIDs);
             }
         }
 
@@ -1361,7 +1361,7 @@ namespace Screens
 
             if (ControlManager.KeyPressed(Keys.Escape))
             {
-                NewPause p = new NewPause(0, this.IsNetworked(), m_timer, m_lobbyID);
+                new NewPause(0, this.IsNetworked(), m_timer, m_lobbyID);
             }
             else
             {
@@ -1369,7 +1369,7 @@ namespace Screens
                 {
                     if (ControlManager.PressedBackButton(i))
                     {
-                        NewPause p = new NewPause(i, this.IsNetworked(), m_timer, m_lobbyID);
+                        new NewPause(i, this.IsNetworked(), m_timer, m_lobbyID);
                     }
                 }
             }

@@ -440,7 +440,7 @@ namespace Screens
                 System.IO.BinaryReader b = new System.IO.BinaryReader(new System.IO.StreamReader("savedModel.mod").BaseStream);
                 // A missing savedModel.mod makes the StreamReader throw before the new screen is
                 // created, and this screen has already been popped by then.
-                StartScreen screen = new StartScreen(new PhysicsShapeDefinition(b, null, 1f, 0));
+                new StartScreen(new PhysicsShapeDefinition(b, null, 1f, 0));
                 b.Close();
             }
             

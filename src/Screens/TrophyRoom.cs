@@ -425,7 +425,7 @@ namespace Screens
                             // The board name is the full mode name followed by the display name.
                             // That differs from the score key, which keeps only the mode's first
                             // character.
-                            var l = new Leaderboard(RoundOptions.IsSpaceOrStorm + m_text[i*2], 0,
+                            new Leaderboard(RoundOptions.IsSpaceOrStorm + m_text[i*2], 0,
                                 Steamworks.ELeaderboardDataRequest.k_ELeaderboardDataRequestGlobalAroundUser);
                         }
                     }
@@ -652,13 +652,13 @@ namespace Screens
                 Renderer.SceneRenderer.MoveCamera(Vector2.Zero, 0f, 1f);
                 ScreenStorage.PopScreen("");
 
-                var s = new TrophyRoom(m_roundOptions);
+                new TrophyRoom(m_roundOptions);
             }
             // On an error this room is popped and the top menu is built.
             if (applicatorInfo == "ErrorOccured")
             {
                 ScreenStorage.PopScreen("");
-                var d = new Screens.Menus.TopMenu();
+                new Screens.Menus.TopMenu();
             }
         }
     }

@@ -58,8 +58,6 @@ namespace Screens.Menus
 		{
 			if (!bIOFailure)
 			{
-				CSteamID lobbyId = new CSteamID(m_lobbyID);
-				string title2 = SteamMatchmaking.GetLobbyData(lobbyId, "name");
 				// Privacy and player count are read from the lobby that was actually entered;
 				// int.Parse throws if "players" is missing or not a number.
 				bool bPublic = SteamMatchmaking.GetLobbyData(new CSteamID(lobbyEntered.m_ulSteamIDLobby), "privacy") == "public";

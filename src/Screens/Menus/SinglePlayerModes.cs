@@ -144,7 +144,7 @@ namespace Screens.Menus
                 opts.HasGoat = false;
             }
 
-            FieldScreen fs = new FieldScreen(n, flags, colors, mode, opts, outfits, -1, null, 0, true, 1, true);
+            new FieldScreen(n, flags, colors, mode, opts, outfits, -1, null, 0, true, 1, true);
         }
         public void PlayHorizontal()
         {
