@@ -97,8 +97,8 @@ namespace Screens
                 }
                 m_text = "bbb";
                 CSteamID id;
-                bool bleh = SteamNetworking.ReadP2PPacket(bytes, (uint)bytes.Length, out size2, out id);
-                if (bleh)
+                bool gotPacket = SteamNetworking.ReadP2PPacket(bytes, (uint)bytes.Length, out size2, out id);
+                if (gotPacket)
                 {
                     m_text = "aaa";
                     // Only the bytes actually read are shown.

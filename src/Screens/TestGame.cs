@@ -14,7 +14,7 @@ namespace Screens
     {
         private PhysicsShapeDefinition m_wizrd;
         private PhysicsShape m_shape;
-        private FixedAngleJoint j;
+        private FixedAngleJoint m_limbAngle;
 
         public TestGame() : base(false, false, false)
         {
@@ -29,14 +29,14 @@ namespace Screens
             m_shape = new PhysicsShape(m_wizrd, true);
             // Only the body at jointObjs[2] gets this angle joint, so the right stick turns just
             // that one limb.
-            j = new FixedAngleJoint(m_shape.jointObjs[2].BodyB);
-            j.TargetAngle = 0;
+            m_limbAngle = new FixedAngleJoint(m_shape.jointObjs[2].BodyB);
+            m_limbAngle.TargetAngle = 0;
             // A much smaller impulse cap lets the joint pull the limb only gently toward its
             // target.
-            j.MaxImpulse /= 10000;
-            j.Softness = 0.4f;
+            m_limbAngle.MaxImpulse /= 10000;
+            m_limbAngle.Softness = 0.4f;
 
-            PhysicsObjectManager.GetSimulation().AddJoint(j);
+            PhysicsObjectManager.GetSimulation().AddJoint(m_limbAngle);
         }
 
         public override void Draw(TimeTracker gameTime)
@@ -69,7 +69,7 @@ namespace Screens
             // the limb at its last angle.
             if (ControlManager.RightStick(0).Length() > 0)
             {
-                j.TargetAngle = MathTools.VectorTools.GetAngleFromVector(ControlManager.RightStick(0));
+                m_limbAngle.TargetAngle = MathTools.VectorTools.GetAngleFromVector(ControlManager.RightStick(0));
             }
         }
 
