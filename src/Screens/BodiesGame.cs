@@ -1251,7 +1251,6 @@ namespace Screens
             m_lastNetTimeReadState = 70000;
         }
         float m_moveY;
-        private int m_timeeee = 0;
         private List<float> m_randLib;
         private int m_randInd = 0;
         private SpriteInstance m_pointArrow;

@@ -10,11 +10,11 @@ namespace Screens
     public class TestScreen : Screen
     {
         PhysicsShape m_shape;
-        SpriteInstance m_b;
+        SpriteInstance m_originMarker;
         public TestScreen(PhysicsShapeDefinition def)
             :base(false, false, false)
         {
-            m_b = TextureContainer.GetSprite("images/whitesquare", Vector2.Zero, 0f);
+            m_originMarker = TextureContainer.GetSprite("images/whitesquare", Vector2.Zero, 0f);
             // Resets the physics world before building the shape, so the shape goes into the fresh
             // world.
             PhysicsHandler.PhysicsObjectManager.Initialize(200, 200);
@@ -22,7 +22,7 @@ namespace Screens
         }
         public override void Draw(TimeTracker gameTime)
         {
-            m_b.Draw(gameTime);
+            m_originMarker.Draw(gameTime);
             m_shape.Draw(gameTime);
             
         }
