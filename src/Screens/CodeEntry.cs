@@ -35,11 +35,11 @@ namespace Screens
         /// The ten entered characters. '_' marks an empty slot, and a filled last slot means the
         /// code is complete.
         /// </summary>
-        List<char> m_initials;
+        List<char> m_code;
         /// <summary>
         /// Next slot to fill, from 0 to 10; it reaches 10 only when every slot is filled.
         /// </summary>
-        int m_initialIndex;
+        int m_codeIndex;
 
         Dictionary<String, List<OutfitDefinition>> m_unlocks;
         Dictionary<String, String> m_unlockTexts;
@@ -53,14 +53,14 @@ namespace Screens
         {
             m_unlockString = TextureContainer.GetSprite("images/unlockString", new Vector2(), 10000);
 
-            m_initialIndex = 0;
+            m_codeIndex = 0;
             m_Bg = TextureContainer.GetSprite("images/menuBg", new Vector2(), -1000);
-            m_initials = new List<char>();
+            m_code = new List<char>();
 
             // The ten slots must match the ten characters that Draw prints one by one.
             for (int i = 0; i < 10; i++)
             {
-                m_initials.Add('_');
+                m_code.Add('_');
             }
 
             m_highlight = TextureContainer.GetSprite("images/whitesquare", new Vector2(), 0);
@@ -240,7 +240,7 @@ namespace Screens
 
                 // A filled last slot means ten letters were entered, and this screen then shows
                 // "Invalid Code".
-                if (m_initials[m_initials.Count - 1] != '_')
+                if (m_code[m_code.Count - 1] != '_')
                 {
                     SceneRenderer.DrawStringCentered(font, "Invalid Code", new Vector2(0, -200), col2, 1 - (float)i);
                 }
@@ -252,16 +252,16 @@ namespace Screens
                 SceneRenderer.DrawStringCentered(
                     font,
                     "" +
-                    m_initials[0] + " " +
-                    m_initials[1] + " " +
-                    m_initials[2] + " " +
-                    m_initials[3] + " " +
-                    m_initials[4] + " " +
-                    m_initials[5] + " " +
-                    m_initials[6] + " " +
-                    m_initials[7] + " " +
-                    m_initials[8] + " " +
-                    m_initials[9] + " "
+                    m_code[0] + " " +
+                    m_code[1] + " " +
+                    m_code[2] + " " +
+                    m_code[3] + " " +
+                    m_code[4] + " " +
+                    m_code[5] + " " +
+                    m_code[6] + " " +
+                    m_code[7] + " " +
+                    m_code[8] + " " +
+                    m_code[9] + " "
                     , new Vector2(-1 * 100, 2 * 100), col2, 1 - (float)i);    
             }
         }
@@ -322,20 +322,20 @@ namespace Screens
                 if (m_characters[yInd][xInd] == '<')
                 {
                     // Deleting with nothing entered does nothing.
-                    if (m_initialIndex > 0)
+                    if (m_codeIndex > 0)
                     {
-                        m_initials[m_initialIndex - 1] = '_';
-                        m_initialIndex--;
+                        m_code[m_codeIndex - 1] = '_';
+                        m_codeIndex--;
                     }
                 }
                 else 
                 {
-                    // Letters are accepted only while the last slot is empty, so m_initialIndex
+                    // Letters are accepted only while the last slot is empty, so m_codeIndex
                     // never goes past 9 when it is written.
-                    if (m_initials[m_initials.Count - 1] == '_')
+                    if (m_code[m_code.Count - 1] == '_')
                     {
-                        m_initials[m_initialIndex] = m_characters[yInd][xInd];
-                        m_initialIndex++;
+                        m_code[m_codeIndex] = m_characters[yInd][xInd];
+                        m_codeIndex++;
                     }
                 }
             }
