@@ -136,7 +136,7 @@ namespace GameComponents
                                                    m_cornerPoints.Last().Y +
                                                    RandomGenConst.GetRand(m_runMin, m_runMax)));
                 }
-            } while (m_isHoriz ? m_cornerPoints.Last().X < m_currentMax : m_cornerPoints.Last().Y < m_currentMax);
+            } while (Along(m_cornerPoints.Last()) < m_currentMax);
 
 
             m_libraryIndexes = new List<int>();
@@ -303,8 +303,7 @@ namespace GameComponents
             // The camPos argument is overwritten, so the camera from SceneRenderer is the one
             // used.
             m_camPosition = SceneRenderer.GetCameraPosition();
-            if ((m_isHoriz && m_camPosition.X > m_cornerPoints.Last().X - 4000) ||
-                (!m_isHoriz && m_camPosition.Y > m_cornerPoints.Last().Y - 4000))
+            if (Along(m_camPosition) > Along(m_cornerPoints.Last()) - 4000)
             {
                 m_currentMax += 50000;
                 do
@@ -321,7 +320,7 @@ namespace GameComponents
                                                        m_cornerPoints.Last().Y +
                                                        RandomGenConst.GetRand(m_runMin, m_runMax)));
                     }
-                } while (m_isHoriz ? m_cornerPoints.Last().X < m_currentMax : m_cornerPoints.Last().Y < m_currentMax);
+                } while (Along(m_cornerPoints.Last()) < m_currentMax);
 
                 FillRocks();
             }
