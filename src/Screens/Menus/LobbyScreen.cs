@@ -508,6 +508,19 @@ namespace Screens.Menus
         }
 
         /// <summary>
+        /// Adds a player to wait on, with a not-ready flag, once: a start packet sent again after
+        /// a timeout adds nobody twice.
+        /// </summary>
+        private void WaitOnPlayer(ulong id)
+        {
+            if (!m_playersToWaitOn.Contains(id))
+            {
+                m_playersToWaitOn.Add(id);
+                m_readyPlayers.Add(false);
+            }
+        }
+
+        /// <summary>
         /// Sends packet indicating the start of the game to higher index players and waits on theirs
         /// </summary>
         public void SendStartPacket(List<ulong> recipients)
@@ -528,11 +541,7 @@ namespace Screens.Menus
             int numMemb = SteamMatchmaking.GetNumLobbyMembers(new CSteamID(m_lobbyID));
             Logger.Log("number of players " + numMemb);
             CSteamID me = SteamUser.GetSteamID();
-            if (!m_playersToWaitOn.Contains(me.m_SteamID))
-            {
-                m_playersToWaitOn.Add(me.m_SteamID);
-                m_readyPlayers.Add(false);
-            }
+            WaitOnPlayer(me.m_SteamID);
             Steam.P2PNetworking.Write(numMemb);
             Steam.P2PNetworking.Write(me.m_SteamID);
             Logger.Log("host " + me.m_SteamID);
@@ -543,11 +552,7 @@ namespace Screens.Menus
                 {
                     Steam.P2PNetworking.Write(id.m_SteamID);
                     Logger.Log("player " + id.m_SteamID);
-                    if (!m_playersToWaitOn.Contains(id.m_SteamID))
-                    {
-                        m_playersToWaitOn.Add(id.m_SteamID);
-                        m_readyPlayers.Add(false);
-                    }
+                    WaitOnPlayer(id.m_SteamID);
                 }
             }
             Logger.Log("wrote players");

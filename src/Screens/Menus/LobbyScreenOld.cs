@@ -464,6 +464,19 @@ namespace Screens.Menus
 		}
 
         /// <summary>
+        /// Adds a player to wait on, with a not-ready flag, once: a start packet sent again after
+        /// a timeout adds nobody twice.
+        /// </summary>
+        private void WaitOnPlayer(ulong id)
+        {
+            if (!m_playersToWaitOn.Contains(id))
+            {
+                m_playersToWaitOn.Add(id);
+                m_readyPlayers.Add(false);
+            }
+        }
+
+        /// <summary>
         /// Sends packet to everyone about which mode, time, locale, and network version
         /// everyone is using.
         /// </summary>
@@ -490,11 +503,7 @@ namespace Screens.Menus
 
             CSteamID self = SteamUser.GetSteamID();
 
-            if (!m_playersToWaitOn.Contains(self.m_SteamID))
-            {
-                m_playersToWaitOn.Add(self.m_SteamID);
-                m_readyPlayers.Add(false);
-            }
+            WaitOnPlayer(self.m_SteamID);
 
             Steam.P2PNetworking.Write(playerCount);
             Steam.P2PNetworking.Write(self.m_SteamID);
@@ -506,11 +515,7 @@ namespace Screens.Menus
                 {
                     Steam.P2PNetworking.Write(member.m_SteamID);
                     Logger.Log("player " + member.m_SteamID);
-                    if (!m_playersToWaitOn.Contains(member.m_SteamID))
-                    {
-                        m_playersToWaitOn.Add(member.m_SteamID);
-                        m_readyPlayers.Add(false);
-                    }
+                    WaitOnPlayer(member.m_SteamID);
                     
                 }
             }
