@@ -59,12 +59,7 @@ namespace Screens
             {
                 List<Vector2> pts = m_shapeDef.m_shapes[i].m_points;
                 for (int j = 0; j < pts.Count - 1; j++)
-                {
-                    m_lines.Add(TextureContainer.GetSprite("images/whitesquare", new Vector2(), 100f));
-                    m_lines.Last().SurfaceScale = new Vector2((pts[j + 1] - pts[j]).Length(), 3);
-                    m_lines.Last().Rotation = VectorTools.GetAngleFromVector(pts[j + 1] - pts[j]);
-                    m_lines.Last().Position = (pts[j + 1] + pts[j]) / 2;
-                }
+                    AddLine(pts[j], pts[j + 1]);
             }
 
             m_highlight = -1;
@@ -83,6 +78,18 @@ namespace Screens
         }
 
         /// <summary>
+        /// Adds the line sprite of one segment: 3 units thick, turned to the segment and centred
+        /// on its midpoint.
+        /// </summary>
+        void AddLine(Vector2 from, Vector2 to)
+        {
+            m_lines.Add(TextureContainer.GetSprite("images/whitesquare", new Vector2(), 100f));
+            m_lines.Last().SurfaceScale = new Vector2((to - from).Length(), 3);
+            m_lines.Last().Rotation = VectorTools.GetAngleFromVector(to - from);
+            m_lines.Last().Position = (to + from) / 2;
+        }
+
+        /// <summary>
         /// This adds a closed rectangle to the in-progress shape (the fifth point repeats the
         /// first), adds a line sprite for each new segment and then starts a new one-point shape.
         /// </summary>
@@ -95,12 +102,7 @@ namespace Screens
             m_shapeDef.m_shapes.Last().AddPoint(pos - scale / 2);
             List<Vector2> pts = m_shapeDef.m_shapes.Last().m_points;
             for (int j = pts.Count - 6; j < pts.Count - 1; j++)
-            {
-                m_lines.Add(TextureContainer.GetSprite("images/whitesquare", new Vector2(), 100f));
-                m_lines.Last().SurfaceScale = new Vector2((pts[j + 1] - pts[j]).Length(), 3);
-                m_lines.Last().Rotation = VectorTools.GetAngleFromVector(pts[j + 1] - pts[j]);
-                m_lines.Last().Position = (pts[j + 1] + pts[j]) / 2;
-            }
+                AddLine(pts[j], pts[j + 1]);
             m_shapeDef.AddShape();
             m_shapeDef.m_shapes.Last().AddPoint(new Vector2());
             m_shapeDef.m_shapes.Last().CollisionGroup = 1;
