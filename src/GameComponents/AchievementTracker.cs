@@ -345,10 +345,6 @@ namespace GameComponents
                     if (nLinkCount >= requiredCount)
                         return true;
                 }
-
-                // Return the appropriate result.
-                if (nLinkCount >= requiredCount)
-                    return true;
             }
 
             return false;
