@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
 using FarseerPhysics.Dynamics;
 using FarseerPhysics.Factories;
 using TormeBex;
@@ -14,6 +15,12 @@ using TormeBex;
 public class PhysicsTests
 {
     static readonly TimeTracker sm_frame = new TimeTracker { ElapsedMilli = 16, FractionOfSecond = 1f / 60f };
+    readonly GameFixture m_game;
+
+    public PhysicsTests(GameFixture game)
+    {
+        m_game = game;
+    }
 
     static PhysicsTests()
     {
@@ -177,5 +184,45 @@ public class PhysicsTests
         part.Rotation = MathHelper.PiOver4;
         float diag = 120f / (float)Math.Sqrt(2);
         Assert.InRange(shape.GetBoundMaxs().Y - shape.GetBoundMins().Y, diag - 0.1f, diag + 2.5f);
+    }
+
+    /// <summary>
+    /// The shape editor (StartScreen): deleting a shape takes its joints with it, moves the others'
+    /// shape indices down with their shapes and forgets the earlier pick, so the model still builds.
+    /// </summary>
+    [Fact]
+    public void EditorDeleteKeepsJointsOnTheirShapes()
+    {
+        m_game.Run(() =>
+        {
+            while (ScreenStorage.ScreenCount() > 0)
+                ScreenStorage.PopScreen();
+            Renderer.SceneRenderer.MoveCamera(new Vector2(), 0f, 1f);
+            PhysicsShapeDefinition def = new PhysicsShapeDefinition();
+            Screens.StartScreen editor = new Screens.StartScreen(def);
+            for (int i = 0; i < 3; i++)
+                editor.CreateRect(new Vector2(200 * i, 0), new Vector2(40, 40));
+            Vector2 pixels = new Vector2(m_game.Device.PresentationParameters.BackBufferWidth, m_game.Device.PresentationParameters.BackBufferHeight);
+            void Pick(int column)
+            {
+                Vector2 m = (new Vector2(200 * column - 20, -20) + Renderer.SceneRenderer.GetScreenDim() / 2) * pixels / Renderer.SceneRenderer.GetScreenDim();
+                m_game.Frame(new MouseState((int)m.X, (int)m.Y, 0, ButtonState.Released, ButtonState.Released, ButtonState.Pressed, ButtonState.Released, ButtonState.Released));
+                m_game.Frame(new MouseState((int)m.X, (int)m.Y, 0, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released));
+            }
+            Pick(1);
+            Pick(2);
+            m_game.Press(Keys.J);
+            Assert.Equal(new List<int> { 2, 1 }, def.m_joints.m_bodies);
+
+            Pick(0);
+            m_game.Press(Keys.Delete);
+            Assert.Equal(new List<int> { 1, 0 }, def.m_joints.m_bodies);
+            Pick(1); // now shape 0, and no shape picked before it
+            m_game.Press(Keys.J);
+            Assert.Equal(2, def.m_joints.m_bodies.Count);
+
+            m_game.Press(Keys.Space);
+            m_game.WaitFor<Screens.TestScreen>(1);
+        });
     }
 }

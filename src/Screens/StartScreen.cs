@@ -347,10 +347,12 @@ namespace Screens
             if (ControlManager.KeyPressed(Keys.Delete) && m_highlight >= 0 && m_shapeDef.m_shapes[m_highlight].m_points.Count > 1)
             {
                 RemoveShape(m_highlight);
-                // Removing a shape shifts the shape indices, so the selection is cleared rather
+                // Removing a shape shifts the shape indices, so both selections are cleared rather
                 // than left pointing at another shape.
                 m_highlight = -1;
                 m_highlightedLines.Clear();
+                m_highlightOld = -1;
+                m_highlightedLinesOld.Clear();
             }
             // A joint needs two different selected shapes. It is stored as type 0 at the cursor
             // position, and its marker sprite is added in the same order as the joint data.
@@ -481,7 +483,23 @@ namespace Screens
                 m_shapeDef.m_shapes.Last().CollisionGroup = 1;
             }
             m_shapeDef.m_shapes.RemoveAt(shapeNum);
-
+            // Joints on the removed shape go with it, with their markers; joints on later shapes
+            // follow their shapes down by one index.
+            List<int> bodies = m_shapeDef.m_joints.m_bodies;
+            for (int i = m_joints.Count - 1; i >= 0; i--)
+            {
+                if (bodies[2 * i] == shapeNum || bodies[2 * i + 1] == shapeNum)
+                {
+                    m_shapeDef.m_joints.RemoveAt(i);
+                    m_joints.RemoveAt(i);
+                    m_jointHighlight = -1;
+                    continue;
+                }
+                if (bodies[2 * i] > shapeNum)
+                    bodies[2 * i]--;
+                if (bodies[2 * i + 1] > shapeNum)
+                    bodies[2 * i + 1]--;
+            }
         }
        
 
