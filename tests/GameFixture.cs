@@ -60,6 +60,19 @@ public sealed class GameFixture : IDisposable
     }
 
     /// <summary>
+    /// The mouse over a world point while the camera is at the origin, zoom 1, with the left or
+    /// right button down.
+    /// </summary>
+    public MouseState MouseAt(Vector2 world, bool down, bool rightDown = false)
+    {
+        Vector2 dim = Renderer.SceneRenderer.GetScreenDim();
+        PresentationParameters pp = Device.PresentationParameters;
+        Vector2 pixel = (world + dim / 2) * new Vector2(pp.BackBufferWidth, pp.BackBufferHeight) / dim;
+        return new MouseState((int)pixel.X, (int)pixel.Y, 0, down ? ButtonState.Pressed : ButtonState.Released,
+            ButtonState.Released, rightDown ? ButtonState.Pressed : ButtonState.Released, ButtonState.Released, ButtonState.Released);
+    }
+
+    /// <summary>
     /// Runs frames with nothing pressed.
     /// </summary>
     public void Frames(int count)

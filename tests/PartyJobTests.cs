@@ -496,16 +496,6 @@ public class PartyJobTests
             pose.m_phyObjs.Select(p => p.Position).ToList(), environment);
     }
 
-    /// <summary>The mouse over a world point while the camera is at the origin, zoom 1.</summary>
-    MouseState MouseAt(Vector2 world, bool down)
-    {
-        Vector2 dim = Renderer.SceneRenderer.GetScreenDim();
-        var pp = m_game.Device.PresentationParameters;
-        Vector2 pixel = (world + dim / 2) * new Vector2(pp.BackBufferWidth, pp.BackBufferHeight) / dim;
-        return new MouseState((int)pixel.X, (int)pixel.Y, 0, down ? ButtonState.Pressed : ButtonState.Released,
-            ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released);
-    }
-
     /// <summary>J32: the trophy room (Leaderboards) says there are no scores when none is saved;
     /// Esc opens the pause, whose Restart rebuilds the room with a statue per saved score of the
     /// current environment only.</summary>
@@ -569,9 +559,9 @@ public class PartyJobTests
                     m_game.Frame();
                 Assert.Equal(new[] { "1 - Partier - 42" }, rows);
 
-                m_game.Frame(MouseAt(new Vector2(-380, 300), false));
-                m_game.Frame(MouseAt(new Vector2(-380, 300), true));
-                m_game.Frame(MouseAt(new Vector2(-380, 300), false));
+                m_game.Frame(m_game.MouseAt(new Vector2(-380, 300), false));
+                m_game.Frame(m_game.MouseAt(new Vector2(-380, 300), true));
+                m_game.Frame(m_game.MouseAt(new Vector2(-380, 300), false));
                 board = m_game.WaitFor<Leaderboard>(1);
                 Assert.Equal(20, Field<int>(board, "m_offset"));
                 for (int i = 0; i < 120 && Field<Steamworks.ELeaderboardDataRequest>(ScreenStorage.PeekScreen(), "m_leaderType") != Steamworks.ELeaderboardDataRequest.k_ELeaderboardDataRequestGlobal; i++)

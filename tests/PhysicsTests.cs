@@ -202,12 +202,10 @@ public class PhysicsTests
             Screens.StartScreen editor = new Screens.StartScreen(def);
             for (int i = 0; i < 3; i++)
                 editor.CreateRect(new Vector2(200 * i, 0), new Vector2(40, 40));
-            Vector2 pixels = new Vector2(m_game.Device.PresentationParameters.BackBufferWidth, m_game.Device.PresentationParameters.BackBufferHeight);
             void Pick(int column)
             {
-                Vector2 m = (new Vector2(200 * column - 20, -20) + Renderer.SceneRenderer.GetScreenDim() / 2) * pixels / Renderer.SceneRenderer.GetScreenDim();
-                m_game.Frame(new MouseState((int)m.X, (int)m.Y, 0, ButtonState.Released, ButtonState.Released, ButtonState.Pressed, ButtonState.Released, ButtonState.Released));
-                m_game.Frame(new MouseState((int)m.X, (int)m.Y, 0, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released));
+                m_game.Frame(m_game.MouseAt(new Vector2(200 * column - 20, -20), false, true));
+                m_game.Frame(m_game.MouseAt(new Vector2(200 * column - 20, -20), false));
             }
             Pick(1);
             Pick(2);
